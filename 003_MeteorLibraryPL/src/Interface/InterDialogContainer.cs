@@ -1,0 +1,10 @@
+namespace MeteorLibraryPL.Interface
+{
+    /// <summary>
+    /// Lets dialog content ask its host container to close it.
+    /// </summary>
+    public interface InterDialogContainer
+    {
+        void SubCloseDialog();
+    }
+}
