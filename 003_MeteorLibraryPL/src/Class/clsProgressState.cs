@@ -38,8 +38,8 @@ namespace MeteorLibraryPL.Class
         /// Initialize a Progress Information class object
         /// </summary>
         /// <param name="varText">Text to be show while in progress.</param>
-        /// <param name="IsInProgress">In progress or not.</param>
-        public clsProgressState(string varText, bool IsInProgress)
+        /// <param name="IsInProgress">In progress or not; a state given only its text is in progress.</param>
+        public clsProgressState(string varText, bool IsInProgress = true)
         {
             this.varText = varText;
             this.IsInProgress = IsInProgress;

@@ -253,7 +253,7 @@ namespace MeteorLibraryPL.CustomObject
         {
             var rs = this.ReadStream;
             // Closes the read stream, which interrupts a pending ReadAsync.
-            ModLibPublic.FntRetrievePrivateMethod(rs, rs.GetType(), "Close");
+            ModLibPublic.FntRetrievePrivateMethod(rs, rs.GetType(), "Close", new object[0]);
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 using MeteorLibraryPL.Public;
-using MeteorLibraryPL.Public.ModLibVariable;
+using static MeteorLibraryPL.Public.ModLibVariable;
 using Xamarin.Forms;
 
 namespace MeteorLibraryPL.Interface

@@ -1,5 +1,5 @@
 using MeteorLibraryPL.Public;
-using MeteorLibraryPL.Public.ModLibVariable;
+using static MeteorLibraryPL.Public.ModLibVariable;
 
 namespace MeteorLibraryPL.Interface
 {

@@ -1,4 +1,4 @@
-using MeteorLibraryPL.Public.ModLibVariable;
+using static MeteorLibraryPL.Public.ModLibVariable;
 using Xamarin.Forms;
 using MeteorLibraryPL.CustomObject;
 

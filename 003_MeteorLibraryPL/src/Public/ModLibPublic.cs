@@ -16,7 +16,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using ZXing.Mobile;
-using static MeteorLibraryPL.ModLibVariable;
+using static MeteorLibraryPL.Public.ModLibVariable;
 
 namespace MeteorLibraryPL.Public
 {
@@ -178,7 +178,7 @@ namespace MeteorLibraryPL.Public
                                     continue;
                                 }
 
-                                if (!vAll[i].FntHaveParentHide() && vAll[i] is InterFillControl && (vAll[i] as InterFillControl).TabSkip == false && (vAll[i] as InterFillControl).InvokeCompletedAction != EnmClickInvokeAction.No)
+                                if (!vAll[i].FntHaveParentHide() && vAll[i] is InterFillControl && (vAll[i] as InterFillControl).TabSkip == false && (vAll[i] as InterFillControl).InvokeCompletedAction != EnmOnCompletedAction.Nothing)
                                 {
                                     if (vAll[i] is InterButton)
                                     {
@@ -1409,7 +1409,7 @@ namespace MeteorLibraryPL.Public
             return null;
         }
 
-        static public object FntRetrievePrivateField(object eCheck, Type tCheck, string varFieldName)
+        static public object FntRetrievePrivateField(this object eCheck, Type tCheck, string varFieldName)
         {
             foreach (FieldInfo item in tCheck.GetRuntimeFields())
             {

@@ -2,11 +2,11 @@ using System;
 using MeteorGeneralXF.CustomControl;
 using System.Collections.Generic;
 using Xamarin.Forms;
-using MeteorGeneralXF.Public.ModGenPub;
+using static MeteorGeneralXF.Public.ModGenPub;
 using MeteorLibraryPL.Public;
-using MeteorLibraryPL.Public.ModLibPublic;
+using static MeteorLibraryPL.Public.ModLibPublic;
 using MeteorGeneralXF.Public;
-using MeteorLibraryPL.Public.ModLibVariable;
+using static MeteorLibraryPL.Public.ModLibVariable;
 using static UNDI509XF.Public.ModUNDIPublic;
 
 
