@@ -292,7 +292,7 @@ namespace MeteorGeneralXF.CustomControl
         {
             if (ClickedEvent != null)
             {
-                ClickedEvent(this, new ClickedEventArgs(intSameObject));
+                ClickedEvent(this, new MeteorLibraryPL.Public.ClickedEventArgs(intSameObject));
             }
         }
         public virtual void OnAppeared()
@@ -482,7 +482,7 @@ namespace MeteorGeneralXF.CustomControl
                     // The subscription is saved and the stored login rows deleted before the root
                     // page is replaced with the login page.
                     MeteorGeneralXF.Public.ModGenPub.SubSaveGCMSubscription(this, true);
-                    MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.DeleteAll, "Login", null);
+                    MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.DELETE, "Login", null);
 
                     Application.Current.MainPage = new NavigationPage(pgLogin);
                 }, null, null);

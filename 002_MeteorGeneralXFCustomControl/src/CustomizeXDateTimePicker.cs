@@ -112,7 +112,7 @@ namespace MeteorGeneralXF.CustomControl
             get { return varDatabaseFieldName; }
             set { varDatabaseFieldName = value; }
         }
-        private ModLibVariable.EnmOnCompletedAction enmInvokeCompletedAction = ModLibVariable.EnmOnCompletedAction.FocusNext;
+        private ModLibVariable.EnmOnCompletedAction enmInvokeCompletedAction = ModLibVariable.EnmOnCompletedAction.Next;
         private DateTime dtDefaultDate = DateTime.Now;
         public DateTime DefaultDate
         {

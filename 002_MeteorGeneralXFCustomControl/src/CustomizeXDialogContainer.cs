@@ -57,7 +57,7 @@ namespace MeteorGeneralXF.CustomControl
 
         protected virtual void SubInitProperties()
         {
-            Theme = EnmThemeOption.Dialog;
+            Theme = EnmThemeOption.Page;
             VerticalOptions = LayoutOptions.FillAndExpand;
             HorizontalOptions = LayoutOptions.FillAndExpand;
             // A touch outside the panel counts as dismissal and runs the ignore action.
@@ -74,7 +74,7 @@ namespace MeteorGeneralXF.CustomControl
             }
             catch (Exception ex)
             {
-                ModLibPublic.ParentContentPage(this).MessageControl.SubSetMessage("Warning", ex.Message, EnmMessageType.Error, true);
+                ModLibPublic.ParentContentPage(this).MessageControl.SubSetMessage("Warning", ex.Message, EnmMessageType.Danger, true);
             }
         }
 
@@ -87,7 +87,7 @@ namespace MeteorGeneralXF.CustomControl
             }
             catch (Exception ex)
             {
-                ModLibPublic.ParentContentPage(this).MessageControl.SubSetMessage("Warning", ex.Message, EnmMessageType.Error, true);
+                ModLibPublic.ParentContentPage(this).MessageControl.SubSetMessage("Warning", ex.Message, EnmMessageType.Danger, true);
             }
         }
 
@@ -100,7 +100,7 @@ namespace MeteorGeneralXF.CustomControl
             }
             catch (Exception ex)
             {
-                ModLibPublic.ParentContentPage(this).MessageControl.SubSetMessage("Warning", ex.Message, EnmMessageType.Error, true);
+                ModLibPublic.ParentContentPage(this).MessageControl.SubSetMessage("Warning", ex.Message, EnmMessageType.Danger, true);
             }
         }
 
@@ -116,7 +116,7 @@ namespace MeteorGeneralXF.CustomControl
         {
             CustomizeXPanel pnlBtns = new CustomizeXPanel
             {
-                Theme = EnmThemeOption.Transparent,
+                Theme = EnmThemeOption.None,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Orientation = StackOrientation.Horizontal,
                 Spacing = 5
@@ -127,7 +127,7 @@ namespace MeteorGeneralXF.CustomControl
             {
                 CustomizeXButton btnTrue = new CustomizeXButton
                 {
-                    Theme = EnmThemeOption.Control,
+                    Theme = EnmThemeOption.ControlField,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.Center,
                     Text = varTrueButtonText
@@ -142,12 +142,12 @@ namespace MeteorGeneralXF.CustomControl
                     Text = varFalseButtonText,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.Center,
-                    Theme = EnmThemeOption.Alert,
+                    Theme = EnmThemeOption.DangerButton,
                 };
                 pnlBtns.Children.Add(btnFalse);
                 btnFalse.Clicked += BtnFalse_Clicked;
             }
-            CustomizeXPanel pnlBlock = new CustomizeXPanel { Theme = EnmThemeOption.Dialog };
+            CustomizeXPanel pnlBlock = new CustomizeXPanel { Theme = EnmThemeOption.Page };
             pnlBlock.Children.Add(pnlContent);
             pnlBlock.Children.Add(pnlBtns);
             return pnlBlock;
@@ -155,7 +155,7 @@ namespace MeteorGeneralXF.CustomControl
 
         protected virtual CustomizeXPanel FntGenerateDefaultContent(string varContentText, string varTrueButtonText = null, string varFalseButtonText = null)
         {
-            CustomizeXPanel pnlContent = new CustomizeXPanel { Theme = EnmThemeOption.Transparent };
+            CustomizeXPanel pnlContent = new CustomizeXPanel { Theme = EnmThemeOption.None };
             pnlContent.Children.Add(new CustomizeXLabel { HorizontalTextAlignment = TextAlignment.Center, Text = varContentText });
             return FntGenerateDefaultContent(pnlContent, varTrueButtonText, varFalseButtonText);
         }
@@ -184,7 +184,7 @@ namespace MeteorGeneralXF.CustomControl
             btnClose.Clicked += BtnClose_Clicked;
             CustomizeXPanel pnlHeader = new CustomizeXPanel
             {
-                Theme = EnmThemeOption.TitleBG,
+                Theme = EnmThemeOption.GroupTitlePanel,
                 Orientation = StackOrientation.Horizontal,
                 VerticalOptions = LayoutOptions.Start
             };

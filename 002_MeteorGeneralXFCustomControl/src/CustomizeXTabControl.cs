@@ -23,7 +23,7 @@ namespace MeteorGeneralXF.CustomControl
         private int intTabIndex = -1;
         private bool blnFocusContolWhenAppering = true;
 
-        private CustomizeXPanel pnlTabHeaderContainer = new CustomizeXPanel() { Theme = EnmThemeOption.Control };
+        private CustomizeXPanel pnlTabHeaderContainer = new CustomizeXPanel() { Theme = EnmThemeOption.ControlField };
 
         private CustomizeXPanel pnlTabHeader = new CustomizeXPanel() { VerticalOptions = LayoutOptions.Start, Orientation = StackOrientation.Horizontal, BaseID = "pnlTabHeader", Spacing = 0 };
         private CustomizeXPanel pnlTabBody = new CustomizeXPanel() { VerticalOptions = LayoutOptions.FillAndExpand, Orientation = StackOrientation.Vertical, BaseID = "pnlTabBody", Spacing = 1 };
@@ -269,7 +269,7 @@ namespace MeteorGeneralXF.CustomControl
         /// </summary>
         private void PnlTabBody_SwipeUp(object sender, EventArgs e)
         {
-            if (TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.SwipeUpDown || TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.SwipeAll)
+            if (TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.UpDown || TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.All)
             {
                 SubSwitchTab(-1);
             }
@@ -277,7 +277,7 @@ namespace MeteorGeneralXF.CustomControl
 
         private void PnlTabBody_SwipeRight(object sender, EventArgs e)
         {
-            if (TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.SwipeLeftRight || TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.SwipeAll)
+            if (TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.LeftRight || TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.All)
             {
                 SubSwitchTab(-1);
             }
@@ -285,7 +285,7 @@ namespace MeteorGeneralXF.CustomControl
 
         private void PnlTabBody_SwipeDown(object sender, EventArgs e)
         {
-            if (TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.SwipeUpDown || TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.SwipeAll)
+            if (TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.UpDown || TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.All)
             {
                 SubSwitchTab(1);
             }
@@ -293,7 +293,7 @@ namespace MeteorGeneralXF.CustomControl
 
         private void PnlTabBody_SwipeLeft(object sender, EventArgs e)
         {
-            if (TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.SwipeLeftRight || TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.SwipeAll)
+            if (TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.LeftRight || TabPages[intTabIndex].SwipeBehaviour == EnmTabControlSwipeBehaviour.All)
             {
                 SubSwitchTab(1);
             }

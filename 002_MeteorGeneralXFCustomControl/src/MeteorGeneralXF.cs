@@ -6,7 +6,6 @@ using System.Net.Http;
 using System.Runtime.CompilerServices;
 using AngleSharp;
 using AngleSharp.Dom;
-using AngleSharp.Parser.Html;
 using MeteorGeneralXF.CustomControl;
 using MeteorGeneralXF.Public;
 using static MeteorGeneralXF.Public.ModGenVariable;
@@ -743,7 +742,7 @@ namespace MeteorGeneralXF.CustomControl
         {
             if (this.ClickedEvent != null)
             {
-                ClickedEvent.Invoke(this, new ClickedEventArgs(intSameObject));
+                ClickedEvent.Invoke(this, new MeteorLibraryPL.Public.ClickedEventArgs(intSameObject));
             }
 
         }

@@ -51,7 +51,7 @@ namespace MeteorLibraryPL.Class
         #endregion
 
         #region Process Data
-        public List<clsGeneralDBModel> SubProcessData(ModLibVariable.EnmQueryType enmQueryTypePass, string charType, string varJSonData, ObservableCollection<string> varFieldNms = null, ObservableCollection<object> varValues = null, ObservableCollection<ModLibVariable.EnmOffLineCondition> enmCondition = null, int intCurrentPage = 0, int intCountPerPage = 0)
+        public List<clsGeneralDBModel> SubProcessData(ModLibVariable.EnmQueryType enmQueryTypePass, string charType, string varJSonData = null, ObservableCollection<string> varFieldNms = null, ObservableCollection<object> varValues = null, ObservableCollection<ModLibVariable.EnmOffLineCondition> enmCondition = null, int intCurrentPage = 0, int intCountPerPage = 0)
         {
             lock (locker)
             {

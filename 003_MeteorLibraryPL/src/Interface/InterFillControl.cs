@@ -9,6 +9,19 @@ namespace MeteorLibraryPL.Interface
     /// </summary>
     public interface InterFillControl
     {
+        /// <summary>
+        /// Field names the login page reads and posts.
+        /// </summary>
+        enum EnmDatabseFieldName
+        {
+            charUserID,
+            charPassword,
+            charEmail,
+            varWSUrl,
+            varDeviceID,
+            varMobileVersion
+        }
+
         bool TabSkip { get; set; }
 
         bool TabStop { get; set; }

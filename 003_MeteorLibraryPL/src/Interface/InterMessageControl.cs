@@ -7,7 +7,7 @@ namespace MeteorLibraryPL.Interface
     /// </summary>
     public interface InterMessageControl
     {
-        void SubSetMessage(string varSubject, string varMessage, EnmMessageType enmMsgType, bool blnScrollToControl);
+        void SubSetMessage(string varSubject, string varMessage, EnmMessageType enmMsgType, bool blnScrollToControl = true);
         void SubCloseMessage();
     }
 }

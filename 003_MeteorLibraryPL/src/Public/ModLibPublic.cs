@@ -756,10 +756,10 @@ namespace MeteorLibraryPL.Public
                 {
                     JObject jObj = new JObject();
                     jObj[varDisplayNm] = item;
-                    jObj[varValueNm] = (dynamic)objVal[objDisp.IndexOf(item)];
+                    jObj[varValueNm] = (dynamic)objVal[jArray.Count];
 
                     if (intDefaultIndex != -1)
-                        if (objDisp.IndexOf(item) == intDefaultIndex)
+                        if (jArray.Count == intDefaultIndex)
                             jObj["blnIsDefault"] = true;
                         else
                             jObj["blnIsDefault"] = false;
@@ -853,8 +853,8 @@ namespace MeteorLibraryPL.Public
         }
 
         static public Task<ObservableCollection<JArray>> FntRetrieveComboBoxSource(string varServiceUrl, InterProgressControl ctrlProgress, clsCustomizeCTS c
-            , bool blnIsCache , string varDataSourceTable, string varDataSourceFilter , string varDataSourceAddtionalFields
-            , string varDataSourceExtraRow, string varDataSourceDisplayMember, string varDataSourceValueMember
+            , bool blnIsCache , string varDataSourceTable, string varDataSourceFilter = "" , string varDataSourceAddtionalFields = ""
+            , string varDataSourceExtraRow = "", string varDataSourceDisplayMember = "", string varDataSourceValueMember = ""
             )
         {
             return FntGeneralRetrieveData(ctrlProgress,c,varServiceUrl
@@ -882,7 +882,7 @@ namespace MeteorLibraryPL.Public
             , ObservableCollection<string> varParamsReturnColumnsEntryComma, ObservableCollection<string> varParamsAdtnTableEntryComma, ObservableCollection<string> varParamsFunctionNameEntry
             , ObservableCollection<string> varClassPropertyClassNameEntry, ObservableCollection<string> varClassPropertyLoginUserIDEntry, ObservableCollection<string> varClassPropertyLoginUserPasswordEntry
             , ObservableCollection<int> intClassPropertyDocStatusNowEntry, ObservableCollection<string> varClassPropertySearchKeyEntry, ObservableCollection<int> intClassPropertyCurrentPageNo
-            , ObservableCollection<int> intClassPropertyCountPerPage, ObservableCollection<Layout<View>[]> arrControl, ObservableCollection<InterListing[]> listingControl, ObservableCollection<object[,]> objClassPropertyOthers = null, ObservableCollection<string> varPrimaryKeys = null)
+            , ObservableCollection<int> intClassPropertyCountPerPage, ObservableCollection<Layout<View>[]> arrControl = null, ObservableCollection<InterListing[]> listingControl = null, ObservableCollection<object[,]> objClassPropertyOthers = null, ObservableCollection<string> varPrimaryKeys = null)
         {
             ObservableCollection<JArray> ocOnlineData = new ObservableCollection<JArray>();
 
@@ -1194,7 +1194,7 @@ namespace MeteorLibraryPL.Public
             {
                 using (var client = new HttpClient())
                 {
-                    client.Timeout = new TimeSpan(0, 0, 0, intTimeOut);
+                    client.Timeout = TimeSpan.FromMilliseconds(intTimeOut);
 
                     using (var response = client.GetAsync(varCheckUrl).Result)
                     {

@@ -272,6 +272,45 @@ namespace MeteorLibraryPL.Public
             Left,
             Right
         }
+
+        /// <summary>
+        /// Names the login page posts to the web service: table, function and return names.
+        /// </summary>
+        public enum EnmWebMethodName
+        {
+            SearchProperty
+        }
+
+        public enum EnmDatabaseStoreProcedure
+        {
+            InsertUpdate,
+            SubByDeviceIDSelect,
+            Adm_CompanyWebServiceTbl
+        }
+
+        public enum EnmUserLoginFunctionName
+        {
+            SubUserByIDAndPasswordSelect,
+            SubForEmailPwdLoginSelect
+        }
+
+        public enum EnmGeneralFunctionName
+        {
+            SubSearchSelect
+        }
+
+        public enum EnmMapQueryReturnField
+        {
+            ReturnValue
+        }
+
+        /// <summary>
+        /// Field names of the company code, used by name only.
+        /// </summary>
+        public enum Company_CodeCollection
+        {
+            intCompanyCode
+        }
         #endregion Structure
 
         /// <summary>

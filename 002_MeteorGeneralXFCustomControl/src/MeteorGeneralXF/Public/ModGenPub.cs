@@ -312,7 +312,7 @@ namespace MeteorGeneralXF.Public
 	            {
 	                //Retrieve layout here
 	                //Query theme for the setting first
-	                var varListItems = ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.Fetch, "Setting");
+	                var varListItems = ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.SELECT, "Setting");
 	                if (varListItems.Count > 0)
 	                {
 	                    // Only the first Setting row is read. A missing intThemeID key or a
@@ -323,7 +323,7 @@ namespace MeteorGeneralXF.Public
                 //Then find from Local lib db to see if default exist
                 if (intThemeID <= 0)
             {
-                    var varListItems = ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.Fetch, "OfflineData",
+                    var varListItems = ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.SELECT, "OfflineData",
                             null,
                             new ObservableCollection<string>() { 
                                 "varOfflineNm" },
@@ -351,7 +351,7 @@ namespace MeteorGeneralXF.Public
 					// Fetches every cached detail row for this theme and passes them as one array.
 					// An empty result still reaches SubSetThemeVariable, as an empty array.
 					var varListItems = ModLibVariable.SQLiteDatabase.SubProcessData(
-                            ModLibVariable.EnmQueryType.Fetch, "OfflineData",
+                            ModLibVariable.EnmQueryType.SELECT, "OfflineData",
                             null,
                             new ObservableCollection<string>() { "varOfflineNm", "intThemeID" },
                          new ObservableCollection<object>() { "MeteorGeneral.clsTheme.Details.SubSearchSelect", intThemeID });
@@ -452,13 +452,13 @@ namespace MeteorGeneralXF.Public
 
                 switch (v.Theme)
                 {
-                    case ModLibVariable.EnmThemeOption.Control_Control_Label:
+                    case ModLibVariable.EnmThemeOption.PrimaryTitle:
                         xLabel.TextColor = ModGenVariable.MeteorColor.PrimaryText;
                         xLabel.FontSize = ModGenVariable.MeteorFontSize.Primary;
                         break;
                     // BorderWidth 2 applies only to CustomizeXPanel. Plain layouts get the colour
                     // and padding but no border.
-                    case ModLibVariable.EnmThemeOption.Group_GroupWhole_Panel:
+                    case ModLibVariable.EnmThemeOption.GroupTitlePanel:
 							if (pnl != null)
 							{
                             pnl.BackgroundColor = ModGenVariable.MeteorColor.Primary;
@@ -474,11 +474,11 @@ namespace MeteorGeneralXF.Public
                                 xp.BorderWidth = 2;
 						}
                                 break;
-                    case ModLibVariable.EnmThemeOption.Group_GroupTitle_Label:
+                    case ModLibVariable.EnmThemeOption.GroupTitleLabel:
                         xLabel.TextColor = ModGenVariable.MeteorColor.PrimaryText;
                             xLabel.FontSize = ModGenVariable.MeteorFontSize.GroupTitle;
                                 break;
-                    case ModLibVariable.EnmThemeOption.Group_GroupBody_Panel:
+                    case ModLibVariable.EnmThemeOption.GroupBodyPanel:
 							if (pnl != null)
                             {
                                 pnl.Padding = ModGenVariable.MeteorPadding.GroupBody;
@@ -487,17 +487,17 @@ namespace MeteorGeneralXF.Public
 							if (sl != null)
                                 sl.Spacing = ModGenVariable.MeteorSpacing.GroupBody;
                             break;
-                    case ModLibVariable.EnmThemeOption.Group_Row_Icon:
+                    case ModLibVariable.EnmThemeOption.ControlIcon:
                         xLabel.TextColor = ModGenVariable.MeteorColor.Control;
                             xLabel.FontSize = ModGenVariable.MeteorFontSize.ControlIcons;
                                 break;
-                    case ModLibVariable.EnmThemeOption.Group_Row_Label:
+                    case ModLibVariable.EnmThemeOption.ControlLabel:
                         xLabel.TextColor = ModGenVariable.MeteorColor.Control;
                         xLabel.FontSize = ModGenVariable.MeteorFontSize.Control;
                         break;
                     // A combo box gets only its text size. Font controls get both colour and size,
                     // and a control that is both gets both.
-                    case ModLibVariable.EnmThemeOption.Group_Row_Control:
+                    case ModLibVariable.EnmThemeOption.ControlField:
 							if (xCmb != null)
                             {
                                 xCmb.TextSize = (float)ModGenVariable.MeteorFontSize.Control;
@@ -508,7 +508,7 @@ namespace MeteorGeneralXF.Public
                             xLabel.FontSize = ModGenVariable.MeteorFontSize.Control;
                         }
                                 break;
-                    case ModLibVariable.EnmThemeOption.Others_WindowBackground_Panel:
+                    case ModLibVariable.EnmThemeOption.Page:
 							if (pnl != null)
                             {
                                 pnl.BackgroundColor = ModGenVariable.MeteorColor.WindowBackground;
@@ -519,74 +519,74 @@ namespace MeteorGeneralXF.Public
                                 sl.Spacing = ModGenVariable.MeteorSpacing.Page;
                             break;
 
-                    case ModLibVariable.EnmThemeOption.Btn_Default_Button:
+                    case ModLibVariable.EnmThemeOption.DefaultButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.DefaultText;
                                 ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.Default;
                         break;
-                    case ModLibVariable.EnmThemeOption.Btn_Primary_Button:
+                    case ModLibVariable.EnmThemeOption.PrimaryButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.PrimaryText;
                                 ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.Primary;
                         break;
-                    case ModLibVariable.EnmThemeOption.Btn_InvertedPrimary_Button:
+                    case ModLibVariable.EnmThemeOption.PrimaryInvertButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.Primary;
                                 ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.PrimaryText;
                         break;
-                    case ModLibVariable.EnmThemeOption.Btn_Warning_Button:
+                    case ModLibVariable.EnmThemeOption.WarningButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.WarningText;
                                 ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.Warning;
                         break;
-                    case ModLibVariable.EnmThemeOption.Btn_Info_Button:
+                    case ModLibVariable.EnmThemeOption.InfoButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.InfoText;
                                 ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.Info;
                         break;
-                    case ModLibVariable.EnmThemeOption.Btn_Success_Button:
+                    case ModLibVariable.EnmThemeOption.SuccessButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.SuccessText;
                                 ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.Success;
                         break;
-                    case ModLibVariable.EnmThemeOption.Btn_Danger_Button:
+                    case ModLibVariable.EnmThemeOption.DangerButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.DangerText;
                                 ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.Danger;
                         break;
-                    case ModLibVariable.EnmThemeOption.Btn_Disabled_Button:
+                    case ModLibVariable.EnmThemeOption.DisabledButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.DisabledText;
                                 ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.Disabled;
                                 break;
 
                     // The font-size options write through the button reference, so they take
                     // effect only on CustomizeXButton controls.
-                    case ModLibVariable.EnmThemeOption.Others_Small_Fonts:
+                    case ModLibVariable.EnmThemeOption.SmallButton:
                                 xBtn.FontSize = ModGenVariable.MeteorFontSize.Small;
                         break;
-                    case ModLibVariable.EnmThemeOption.Others_Normal_Fonts:
+                    case ModLibVariable.EnmThemeOption.NormalButton:
                                 xBtn.FontSize = ModGenVariable.MeteorFontSize.Normal;
                         break;
-                    case ModLibVariable.EnmThemeOption.Others_Large_Fonts:
+                    case ModLibVariable.EnmThemeOption.LargeButton:
                                 xBtn.FontSize = ModGenVariable.MeteorFontSize.Large;
                                 break;
 
-                    case ModLibVariable.EnmThemeOption.Others_MenuGroup_Panel:
+                    case ModLibVariable.EnmThemeOption.MenuGroupPanel:
 
                         pnl.Padding = ModGenVariable.MeteorPadding.MenuGroup;
                             //Support Stacklayout Only
                         sl.Spacing = ModGenVariable.MeteorSpacing.MenuGroup;
                                     break;
-                    case ModLibVariable.EnmThemeOption.Others_MenuGroupTitle_Text:
+                    case ModLibVariable.EnmThemeOption.MenuGroupLabel:
                                 xLabel.TextColor = ModGenVariable.MeteorColor.Primary;
                                 break;
-                    case ModLibVariable.EnmThemeOption.Others_MenuItems_Panel:
+                    case ModLibVariable.EnmThemeOption.MenuItemPanel:
 
                         pnl.Padding = ModGenVariable.MeteorPadding.MenuItems;
                             //Support Stacklayout Only
                         sl.Spacing = ModGenVariable.MeteorSpacing.MenuItems;
                         break;
-                    case ModLibVariable.EnmThemeOption.Others_MenuItems_Control:
+                    case ModLibVariable.EnmThemeOption.MenuItemLabel:
                                 xLabel.TextColor = ModGenVariable.MeteorColor.DefaultText;
                                 break;
-                    case ModLibVariable.EnmThemeOption.Others_MenuIcons_Text:
+                    case ModLibVariable.EnmThemeOption.MenuItemIcon:
                                 xLabel.TextColor = ModGenVariable.MeteorColor.DefaultText;
                                 xLabel.FontSize = ModGenVariable.MeteorFontSize.MenuIcons;
                                 break;
-                    case ModLibVariable.EnmThemeOption.Others_Tab:
+                    case ModLibVariable.EnmThemeOption.Tab:
 							if (xTab != null)
 							{
                                 xTab.TabHeaderButtonSelectedBackgroundColor = ModGenVariable.MeteorColor.PrimaryDark;
@@ -598,11 +598,11 @@ namespace MeteorGeneralXF.Public
                                 xTab.TabBodyBackgroundColor = ModGenVariable.MeteorColor.PrimaryText;
 						}
 							break;
-                    case ModLibVariable.EnmThemeOption.Control_Grid:
+                    case ModLibVariable.EnmThemeOption.Repeater:
                         xGrid.AlternateEvenRowsColor = ModGenVariable.MeteorColor.PrimaryFade;
 							xGrid.AlternateOddRowsColor = ModGenVariable.MeteorColor.White;
 							break;
-					case ModLibVariable.EnmThemeOption.Others_RepeaterHeader_Panel:
+					case ModLibVariable.EnmThemeOption.RepeaterHeaderPanel:
 							if (pnl != null)
 							{
 								pnl.BackgroundColor = ModGenVariable.MeteorColor.Primary;
@@ -618,28 +618,28 @@ namespace MeteorGeneralXF.Public
 								xp.BorderWidth = 2;
 							}
 							break;
-					case ModLibVariable.EnmThemeOption.Others_RepeaterHeaderTitle_Text:
+					case ModLibVariable.EnmThemeOption.RepeaterHeaderText:
 						xLabel.TextColor = ModGenVariable.MeteorColor.PrimaryText;
 						break;
-					case ModLibVariable.EnmThemeOption.Others_RepeaterSearchPanel_Panel:
+					case ModLibVariable.EnmThemeOption.SearchPanel:
 						pnl.Padding = ModGenVariable.MeteorPadding.SearchPanel;
 							//Support Stacklayout Only
 						sl.Spacing = ModGenVariable.MeteorSpacing.SearchPanel;
 						break;
-					case ModLibVariable.EnmThemeOption.Others_RepeaterSearchPanel_GroupWhole_Panel:
+					case ModLibVariable.EnmThemeOption.FadePanel:
 						if (xp != null)
 							xp.BackgroundColor = ModGenVariable.MeteorColor.PrimaryFade;
 						break;
-					case ModLibVariable.EnmThemeOption.Others_RepeaterItems_Panel:
+					case ModLibVariable.EnmThemeOption.RepeaterItems:
 							pnl.Padding = ModGenVariable.MeteorPadding.RepeaterItems;
 							//Support Stacklayout Only
 							sl.Spacing = ModGenVariable.MeteorSpacing.RepeaterItems;
 						break;
-					case ModLibVariable.EnmThemeOption.Others_Title_Label:
+					case ModLibVariable.EnmThemeOption.Title:
 						xLabel.TextColor = ModGenVariable.MeteorColor.Title;
 						xLabel.FontSize = ModGenVariable.MeteorFontSize.Title;
 						break;
-					case ModLibVariable.EnmThemeOption.Others_Subtitle_Label:
+					case ModLibVariable.EnmThemeOption.Subtitle:
 						xLabel.TextColor = ModGenVariable.MeteorColor.Subtitle;
 						xLabel.FontSize = ModGenVariable.MeteorFontSize.Subtitle;
 						break;
@@ -693,7 +693,7 @@ namespace MeteorGeneralXF.Public
             string varBaseID = null, string varHeaderBaseID = null)
         {
             if (vwBody is CustomizeXPanel)
-                ((CustomizeXPanel)vwBody).Theme = ModLibVariable.EnmThemeOption.Group_GroupBody_Panel;
+                ((CustomizeXPanel)vwBody).Theme = ModLibVariable.EnmThemeOption.GroupBodyPanel;
             return new CustomizeXPanel()
             {
                 JsonPostDataTableName = varJsonPostDataTableName,
@@ -705,7 +705,7 @@ namespace MeteorGeneralXF.Public
                     new CustomizeXPanel()
                     {
                         Orientation = StackOrientation.Horizontal,
-                        Theme = ModLibVariable.EnmThemeOption.Group_GroupWhole_Panel,
+                        Theme = ModLibVariable.EnmThemeOption.GroupTitlePanel,
                         BaseClass = "mts-grph",
                         Children =
                         {
@@ -713,7 +713,7 @@ namespace MeteorGeneralXF.Public
                             new CustomizeXLabel
                             {
                                 VerticalOptions = LayoutOptions.Center,
-                                Theme = ModLibVariable.EnmThemeOption.Group_GroupTitle_Label,
+                                Theme = ModLibVariable.EnmThemeOption.GroupTitleLabel,
                                 BaseID = varHeaderBaseID,
                                 BaseClass = "mts-grph-t",
                                 Text= varGroupNm
@@ -731,7 +731,7 @@ namespace MeteorGeneralXF.Public
             var k= new CustomizeXPanel()
             {
                 JsonPostDataTableName = varJsonPostDataTableName,
-                Theme = ModLibVariable.EnmThemeOption.Group_GroupBody_Panel,
+                Theme = ModLibVariable.EnmThemeOption.GroupBodyPanel,
                 BaseClass="mts-grpb",
                 Orientation=objOri
             };
@@ -749,14 +749,14 @@ namespace MeteorGeneralXF.Public
         {
             //For SubAll Theme purpose , only the XPanel that is Group_row then Theme Applicable
             if (vwControlField is InterBaseControl)
-                ((InterBaseControl)vwControlField).Theme = ModLibVariable.EnmThemeOption.Group_Row_Control;
+                ((InterBaseControl)vwControlField).Theme = ModLibVariable.EnmThemeOption.ControlField;
             vwControlField.HorizontalOptions = LayoutOptions.FillAndExpand;
             vwControlField.VerticalOptions = LayoutOptions.Center;
             var lblLabel = new CustomizeXLabel()
             {
                 HorizontalOptions = LayoutOptions.Fill,
                 VerticalOptions = LayoutOptions.Center,
-                Theme = ModLibVariable.EnmThemeOption.Group_Row_Label,
+                Theme = ModLibVariable.EnmThemeOption.ControlLabel,
                 BaseClass="mts-grpr-l",
                 Text = varLabel
             };
@@ -778,7 +778,7 @@ namespace MeteorGeneralXF.Public
                             HorizontalTextAlignment=TextAlignment.Center ,
                             HorizontalOptions = LayoutOptions.Start,
                             VerticalOptions = LayoutOptions.Center,
-                            Theme = ModLibVariable.EnmThemeOption.Group_Row_Icon,
+                            Theme = ModLibVariable.EnmThemeOption.ControlIcon,
                             BaseClass="mts-grpr-i",
                             WidthRequest = 25,
                             Text= varIcon
@@ -802,7 +802,7 @@ namespace MeteorGeneralXF.Public
             if (k is InterBaseControl)
             {
                 InterBaseControl v = ((InterBaseControl)k);
-                v.Theme = ModLibVariable.EnmThemeOption.Group_Row_Control;
+                v.Theme = ModLibVariable.EnmThemeOption.ControlField;
                 v.BaseID = varBaseID;
                 v.BaseClass = "mts-ctrl";
             }
@@ -823,7 +823,7 @@ namespace MeteorGeneralXF.Public
             // set above.
             if (k is CustomizeXButton)
             {
-                ((CustomizeXButton)(k as object)).Theme = ModLibVariable.EnmThemeOption.Btn_Default_Button;
+                ((CustomizeXButton)(k as object)).Theme = ModLibVariable.EnmThemeOption.DefaultButton;
             }
             if (k is Entry)
             {
@@ -836,7 +836,7 @@ namespace MeteorGeneralXF.Public
         {
             return new CustomizeXTextBox(varIcon, blnShowClearBtn)
             {
-                Theme = ModLibVariable.EnmThemeOption.Group_Row_Control,
+                Theme = ModLibVariable.EnmThemeOption.ControlField,
                 Placeholder = varPlaceholder,
                 DatabaseFieldName = varDBNm,
                 FillControlValue = varValue,
@@ -857,7 +857,7 @@ namespace MeteorGeneralXF.Public
                 //Group title
                     new CustomizeXLabel
                     {
-                        Theme = ModLibVariable.EnmThemeOption.Others_Subtitle_Label,
+                        Theme = ModLibVariable.EnmThemeOption.Subtitle,
                         BaseID = varHeaderBaseID,
                         Text= varGroupNm
                     },
@@ -881,7 +881,7 @@ namespace MeteorGeneralXF.Public
                     {
                         HorizontalOptions = LayoutOptions.Start,
                         VerticalOptions = LayoutOptions.Center,
-                        Theme = ModLibVariable.EnmThemeOption.Group_Row_Label,
+                        Theme = ModLibVariable.EnmThemeOption.ControlLabel,
                         MinimumWidthRequest = intLabelWidth,
                         WidthRequest = intLabelWidth,
                         BaseID = varLabelBaseID,
@@ -891,14 +891,14 @@ namespace MeteorGeneralXF.Public
                     {
                         HorizontalOptions = LayoutOptions.Center,
                         VerticalOptions = LayoutOptions.Center,
-                        Theme = ModLibVariable.EnmThemeOption.Group_Row_Label,
+                        Theme = ModLibVariable.EnmThemeOption.ControlLabel,
                         Text = varLabel != "" ? ":" : " "
                     },
                     new CustomizeXLabel()
                     {
                         HorizontalOptions = LayoutOptions.FillAndExpand,
                         VerticalOptions = LayoutOptions.Center,
-                        Theme = ModLibVariable.EnmThemeOption.Group_Row_Control,
+                        Theme = ModLibVariable.EnmThemeOption.ControlField,
                         DatabaseFieldName = varDBNm,
                         FillControlValue = varValue,
                         BaseID = varFieldBaseID,
@@ -1032,7 +1032,7 @@ namespace MeteorGeneralXF.Public
                 //+ Language and RefControl
                 //- Get from local db if saved before
                 //- Else, or when forced, retrieve from the service
-                var varData = ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.Fetch, "GeneralInfo");
+                var varData = ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.SELECT, "GeneralInfo");
                 if (varData.Count > 0 && !blnForceRetrieve)
                 {
                     // The cached row holds the whole result set as one JSON array. Index 0 is
@@ -1074,13 +1074,13 @@ namespace MeteorGeneralXF.Public
                     ModLibVariable.RefControl = varResult[1];
                     // All rows are deleted before the create, so the table keeps at most one row
                     // and the read above can always take index 0.
-                    ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.DeleteAll, "GeneralInfo");
+                    ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.DELETE, "GeneralInfo");
                     var k = new JArray();
                     // Every returned array is stored, including the two theme results. The cached
                     // row is therefore longer than the two entries read back.
                     foreach (var item in varResult)
                         k.Add(item);
-                    ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.Create,
+                    ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.INSERT,
                         "GeneralInfo", k.ToString());
                 }
                 // The login-server list is refreshed only on a forced retrieve. A normal load
@@ -1092,8 +1092,8 @@ namespace MeteorGeneralXF.Public
                     var varResult = await ModLibPublic.FntRetrieveComboBoxSource(
                         ModLibVariable.ServiceUrl, cpg, cpg.CancelToken, false, "Adm_CompanyWebServiceTbl");
                     var varLastResult = varResult[0];
-                    ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.DeleteAll, "LoginServer");
-                    ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.Create,
+                    ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.DELETE, "LoginServer");
+                    ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.INSERT,
                         "LoginServer", varLastResult.ToString());
                 }
             }
