@@ -10,7 +10,6 @@ using Android.Widget;
 using PROJECT2010XF;
 using UNDI509XF.Pages;
 using UNDI509XF.Public;
-using XamarinZXing = ZXing.Net.Mobile.Forms;
 
 namespace UNDI509XF.Droid
 {

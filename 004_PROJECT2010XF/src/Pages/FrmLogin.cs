@@ -18,7 +18,6 @@ using static MeteorGeneralXF.Public.FontAwesome;
 using static PROJECT2010XF.Public.ModProjectVariable;
 using static MeteorLibraryPL.Public.ModLibVariable.EnmThemeOption;
 using static MeteorLibraryPL.Public.ModLibVariable.EnmMessageType;
-using static MeteorLibraryPL.Public.ModLibPublic.clsCustomizeTaskDialog.EnmCustomizeTaskDialogMButton;
 using System.Runtime.CompilerServices;
 using CustomControl = MeteorGeneralXF.CustomControl;
 
@@ -63,28 +62,28 @@ namespace PROJECT2010XF.Pages
         };
         private CustomControl.CustomizeXButton btnLogin = new CustomControl.CustomizeXButton()
         {
-            Theme = Accent_Success,
+            Theme = SuccessButton,
             FontFamily = MeteorGeneralXF.Public.FontAwesome.FontFamily,
             Text = FASignIn + " Login",
             IsEnabled = false
         };
         private CustomControl.CustomizeXButton btnRegister = new CustomControl.CustomizeXButton()
         {
-            Theme = Accent_Success,
+            Theme = SuccessButton,
             Text = "Register",
             IsVisible = false,
             IsEnabled = false
         };
         private CustomControl.CustomizeXButton btnDemoLogin = new CustomControl.CustomizeXButton()
         {
-            Theme = Accent_Info,
+            Theme = InfoButton,
             Text = "Guest Login",
             IsVisible = false,
             IsEnabled = false
         };
         private CustomControl.CustomizeXButton btnForgotPassword = new CustomControl.CustomizeXButton()
         {
-            Theme = Accent_Link,
+            Theme = DefaultButton,
             Text = "Forgot Password",
             BaseID = nameof(btnForgotPassword),
             IsVisible = false,
@@ -92,7 +91,7 @@ namespace PROJECT2010XF.Pages
         };
         private CustomControl.CustomizeXButton btnRetry = new CustomControl.CustomizeXButton()
         {
-            Theme = Accent_Success,
+            Theme = SuccessButton,
             Text = "Retry",
             IsVisible = false,
         };
@@ -190,7 +189,7 @@ namespace PROJECT2010XF.Pages
             btnRetry.Clicked += BtnRetry_Clicked;
             #endregion
 
-            if (LoginMethod == EnmLoginMethod.MobileEMail)
+            if (LoginMethod == EnmLoginMethod.Email)
             {
                 txtUserID.Placeholder = "Email";
                 txtUserID.DatabaseFieldName = InterFillControl.EnmDatabseFieldName.charEmail.ToString();
@@ -216,7 +215,7 @@ namespace PROJECT2010XF.Pages
             txtMobileVersion.FillControlValue = FntRetrieveApplicationVersion();
             #endregion
             #region Add Control To Panel
-            AddRange(pnlLoginPanel.Children, new List<View>()
+            ModLibPublic.AddRange(pnlLoginPanel.Children, new List<View>()
             {
                 txtUserID,
                 txtPassword,
@@ -228,7 +227,7 @@ namespace PROJECT2010XF.Pages
                 btnRetry,
                 txtMobileVersion
             });
-            AddRange(pnlContainer.Children, new List<View>()
+            ModLibPublic.AddRange(pnlContainer.Children, new List<View>()
             {
                     new CustomControl.CustomizeXPanel
                     {
@@ -264,6 +263,8 @@ namespace PROJECT2010XF.Pages
             catch (Exception ex)
             {
                 MessageControl.SubSetMessage("Warning - OnAppearing", ex.Message, Warning);
+                // A subclass's own start work can fail before SubAppearScreen's handler shows Retry.
+                btnRetry.IsVisible = true;
             }
             finally
             {
@@ -357,9 +358,9 @@ namespace PROJECT2010XF.Pages
             {
                 SubSetEnableControl(false);
                 await SubUserLogin(
-                                varTableNameEntry: LoginMethod == EnmLoginMethod.MobileUser ? nameof(EnmDatabaseStoreProcedure.InsertUpdate) : nameof(EnmWebMethodName.SearchProperty),
-                                varFunctionName: LoginMethod == EnmLoginMethod.MobileUser ? EnmUserLoginFunctionName.SubUserByIDAndPasswordSelect.ToString() : EnmUserLoginFunctionName.SubForEmailPwdLoginSelect.ToString(),
-                                varClassName: LoginMethod == EnmLoginMethod.MobileUser ? "MeteorLibrary.clsUser" : "MeteorGeneral.clsMasUser");
+                                varTableNameEntry: LoginMethod == EnmLoginMethod.UserID ? nameof(EnmDatabaseStoreProcedure.InsertUpdate) : nameof(EnmWebMethodName.SearchProperty),
+                                varFunctionName: LoginMethod == EnmLoginMethod.UserID ? EnmUserLoginFunctionName.SubUserByIDAndPasswordSelect.ToString() : EnmUserLoginFunctionName.SubForEmailPwdLoginSelect.ToString(),
+                                varClassName: LoginMethod == EnmLoginMethod.UserID ? "MeteorLibrary.clsUser" : "MeteorGeneral.clsMasUser");
             }
             catch (Exception ex)
             {
@@ -399,7 +400,7 @@ namespace PROJECT2010XF.Pages
 
                 var varServiceUrl = ModLibVariable.ServiceUrl;
 
-                var enmRetrieveDataBehaviour = EnmRetrieveDataBehaviour.DownloadFirst;
+                var enmRetrieveDataBehaviour = EnmRetrieveDataBehaviour.Online;
 
                 var varWhetherListingTypeIsSentAsMain = new ObservableCollection<string>
                 {
@@ -602,7 +603,7 @@ namespace PROJECT2010XF.Pages
                 {
                     blnIsDeviceCheck = true;
 
-                    var result = MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.SelectAll, "LoginServer");
+                    var result = MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.SELECT, "LoginServer");
                     if (result.Count > 0)
                     {
                         cmbServiceUrl.ItemSourceJSon = JArray.Parse(result[0].varJsonData);
@@ -613,8 +614,8 @@ namespace PROJECT2010XF.Pages
                         #region Large Master Table Download
 
                         cmbServiceUrl.ItemSourceJSon = refData[0];
-                        MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.Delete, "LoginServer");
-                        MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.Insert, "LoginServer", refData[0].ToString());
+                        MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.DELETE, "LoginServer");
+                        MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.INSERT, "LoginServer", refData[0].ToString());
                         #endregion
                     }
                     if (cmbServiceUrl.Items.Count <= 1)
@@ -629,7 +630,7 @@ namespace PROJECT2010XF.Pages
                     //Check Device Registered and need to approved
                     var resultFied = await FntGeneralRetrieveData(this, CancelToken,
                         ModLibVariable.GalrelioServiceUrl,
-                        EnmRetrieveDataBehaviour.DownloadFirst,
+                        EnmRetrieveDataBehaviour.Online,
                         new ObservableCollection<string>() { null, null, null },
                         new ObservableCollection<string>() { EnmMapQueryReturnField.ReturnValue.ToString(), EnmMapQueryReturnField.ReturnValue.ToString(), EnmWebMethodName.SearchProperty.ToString() },
                         new ObservableCollection<string>() { null, null, nameof(Company_CodeCollection.intCompanyCode) },
@@ -680,7 +681,7 @@ namespace PROJECT2010XF.Pages
 
                 SubSetEnableControl(true);
 
-                if (MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.SelectAll, "Login").Count > 0)
+                if (MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.SELECT, "Login").Count > 0)
                 {
                     FocusContolWhenShown = false;
                     SubLoadLogin();
@@ -708,7 +709,7 @@ namespace PROJECT2010XF.Pages
             {
                 var varUserID = txtUserID.FillControlValue.ToString();
                 var varPassword = txtPassword.FillControlValue.ToString();
-                MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.Delete, "Login");
+                MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.DELETE, "Login");
                 var results = (Content as InterContainerControl).FntFindControl<InterFillControl>().ToList();
                 var subJObject = new JObject();
                 foreach (var control in results)
@@ -719,7 +720,7 @@ namespace PROJECT2010XF.Pages
                         subJObject.Add(controlFill.DatabaseFieldName, controlFill.FillControlValue.ToString());
                     }
                 }
-                MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.Insert, "Login", subJObject.ToString());
+                MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.INSERT, "Login", subJObject.ToString());
             }
             catch (Exception ex)
             {
@@ -745,7 +746,7 @@ namespace PROJECT2010XF.Pages
             {
                 if (btnLogin.IsEnabled)
                 {
-                    var result = MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.SelectAll, "Login");
+                    var result = MeteorLibraryPL.Public.ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.SELECT, "Login");
                     if (result.Count > 0)
                     {
                         SubSetEnableControl(false);

@@ -422,7 +422,7 @@ namespace PROJECT2010XF.Pages
             CustomizeXPanel lyHeader = new CustomizeXPanel
             {
                 Orientation = StackOrientation.Horizontal,
-                Theme = ModLibVariable.EnmThemeOption.Menu,
+                Theme = ModLibVariable.EnmThemeOption.MenuGroupPanel,
                 Children = { sltext },
             };
 
@@ -444,7 +444,7 @@ namespace PROJECT2010XF.Pages
                 FontFamily = FontAwesome.FontFamily,
                 WidthRequest = 30,
                 FontSize = 20,
-                Theme = ModLibVariable.EnmThemeOption.MenuLogoIcon
+                Theme = ModLibVariable.EnmThemeOption.MenuItemIcon
             };
 
             clIcon.SetBinding(Label.TextProperty, "IconSource");
@@ -455,14 +455,14 @@ namespace PROJECT2010XF.Pages
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.Center,
-                Theme = ModLibVariable.EnmThemeOption.SecondaryLeftOnly
+                Theme = ModLibVariable.EnmThemeOption.MenuItemLabel
             };
             lblTitle.SetBinding(Label.TextProperty, "Title");
 
             CustomizeXPanel stlMenu = new CustomizeXPanel
             {
                 Orientation = StackOrientation.Horizontal,
-                Theme = ModLibVariable.EnmThemeOption.Normal,
+                Theme = ModLibVariable.EnmThemeOption.MenuItemPanel,
                 Children = { clIcon, lblTitle },
             };
 

@@ -47,7 +47,7 @@ namespace PROJECT2010XF.Pages
         //Tab Control
         public CustomizeXTabControl tctTopTabs = new CustomizeXTabControl()
         {
-            Theme = Public.ModLibVariable.EnmThemeOption.Circle
+            Theme = Public.ModLibVariable.EnmThemeOption.Tab
         };
 
         //Combo Box
@@ -157,13 +157,13 @@ namespace PROJECT2010XF.Pages
         #region FntUserInfoDetails
         public CustomizeXPanel FntUserInfoDetails()
         {
-            CustomizeXButton btnEdit = ModGenPub.FntBuildStandardControlField<CustomizeXButton>(width: null, 
-                label: "",
-                value: "Edit",
-                strBaseID: "btnEdit");
+            CustomizeXButton btnEdit = ModGenPub.FntBuildStandardControlField<CustomizeXButton>(varPlaceholder: null, 
+                varDBNm: "",
+                varValue: "Edit",
+                varBaseID: "btnEdit");
             ((CustomizeXButton)btnEdit).VerticalOptions = LayoutOptions.End;
             btnEdit.TabSkip = true;
-            btnEdit.Theme = Public.ModLibVariable.EnmThemeOption.Success;
+            btnEdit.Theme = Public.ModLibVariable.EnmThemeOption.SuccessButton;
             // Edit is disabled when the signed-in user ID equals this literal, so that account
             // cannot reach the edit panel.
             btnEdit.IsEnabled = Public.ModLibVariable.charUserID != "demo@demo.example" ? true : false;
@@ -171,17 +171,17 @@ namespace PROJECT2010XF.Pages
             var pnlLeftInfoGroup = ModGenPub.FntBuildGroupPanel("Personal Details",
                 ModGenPub.FntBuildGroupBodyPanel(new List<View>
                 {
-                    ModGenPub.FntBuildInfoLabelsAndFields("Name", strDatabaseFN: "varUserNm"),
-                    ModGenPub.FntBuildInfoLabelsAndFields("Email", strDatabaseFN: "charEmail"),
-                    ModGenPub.FntBuildInfoLabelsAndFields("I/C No.", strDatabaseFN: "charICNo"),
-                    ModGenPub.FntBuildInfoLabelsAndFields("Gender", strDatabaseFN: "charGenders"),
-                    ModGenPub.FntBuildInfoLabelsAndFields("Mobile Phone", strDatabaseFN: "charMobilePhone"),
-                    ModGenPub.FntBuildInfoLabelsAndFields("User Type", strDatabaseFN: "varUserType"),
-                    ModGenPub.FntBuildInfoLabelsAndFields("Company Name", strDatabaseFN: "varCompanyNm"),
-                    ModGenPub.FntBuildInfoLabelsAndFields("Access Group", strDatabaseFN: "varAccessGrp"),
-                    ModGenPub.FntBuildInfoLabelsAndFields("Status", strDatabaseFN: "varStatus"),
+                    ModGenPub.FntBuildInfoLabelsAndFields("Name", varDBNm: "varUserNm"),
+                    ModGenPub.FntBuildInfoLabelsAndFields("Email", varDBNm: "charEmail"),
+                    ModGenPub.FntBuildInfoLabelsAndFields("I/C No.", varDBNm: "charICNo"),
+                    ModGenPub.FntBuildInfoLabelsAndFields("Gender", varDBNm: "charGenders"),
+                    ModGenPub.FntBuildInfoLabelsAndFields("Mobile Phone", varDBNm: "charMobilePhone"),
+                    ModGenPub.FntBuildInfoLabelsAndFields("User Type", varDBNm: "varUserType"),
+                    ModGenPub.FntBuildInfoLabelsAndFields("Company Name", varDBNm: "varCompanyNm"),
+                    ModGenPub.FntBuildInfoLabelsAndFields("Access Group", varDBNm: "varAccessGrp"),
+                    ModGenPub.FntBuildInfoLabelsAndFields("Status", varDBNm: "varStatus"),
                 },
-                orientation: StackOrientation.Vertical),
+                objOri: StackOrientation.Vertical),
                 null,
                 "pnlUserProfileDetails"
             );
@@ -189,13 +189,13 @@ namespace PROJECT2010XF.Pages
             var pnlRightInfoGroup = ModGenPub.FntBuildGroupPanel("Address",
                 ModGenPub.FntBuildGroupBodyPanel(new List<View>
                 {
-                    ModGenPub.FntBuildInfoLabelsAndFields("Address 1", strDatabaseFN: "varAddr1"),
-                    ModGenPub.FntBuildInfoLabelsAndFields("Address 2", strDatabaseFN: "varAddr2"),
-                    ModGenPub.FntBuildInfoLabelsAndFields("Address 3", strDatabaseFN: "varAddr3"),
-                    ModGenPub.FntBuildInfoLabelsAndFields("Post Code", strDatabaseFN: "charPostCode"),
-                    ModGenPub.FntBuildInfoLabelsAndFields("City Phone", strDatabaseFN: "varCity"),
+                    ModGenPub.FntBuildInfoLabelsAndFields("Address 1", varDBNm: "varAddr1"),
+                    ModGenPub.FntBuildInfoLabelsAndFields("Address 2", varDBNm: "varAddr2"),
+                    ModGenPub.FntBuildInfoLabelsAndFields("Address 3", varDBNm: "varAddr3"),
+                    ModGenPub.FntBuildInfoLabelsAndFields("Post Code", varDBNm: "charPostCode"),
+                    ModGenPub.FntBuildInfoLabelsAndFields("City Phone", varDBNm: "varCity"),
                 },
-                orientation: StackOrientation.Vertical),
+                objOri: StackOrientation.Vertical),
                 null,
                 "pnlUserProfileAddress"
             );
@@ -203,10 +203,10 @@ namespace PROJECT2010XF.Pages
             var pnlBottomInfoGroup = ModGenPub.FntBuildGroupPanel("Device Information",
                 ModGenPub.FntBuildGroupBodyPanel(new List<View>
                 {
-                    ModGenPub.FntBuildInfoLabelsAndFields("Device ID", labelWidth: 90, strDatabaseFN: "varDeviceID"),
-                    ModGenPub.FntBuildInfoLabelsAndFields("Device Model", labelWidth: 90, strDatabaseFN: "varDeviceModel")
+                    ModGenPub.FntBuildInfoLabelsAndFields("Device ID", intLabelWidth: 90, varDBNm: "varDeviceID"),
+                    ModGenPub.FntBuildInfoLabelsAndFields("Device Model", intLabelWidth: 90, varDBNm: "varDeviceModel")
                 },
-                orientation: StackOrientation.Vertical),
+                objOri: StackOrientation.Vertical),
                 null,
                 "pnlUserProfileDevice"
             );
@@ -229,24 +229,24 @@ namespace PROJECT2010XF.Pages
         #region FntUserInfoUpdate
         public CustomizeXPanel FntUserInfoUpdate()
         {
-            CustomizeXButton btnCancel = ModGenPub.FntBuildStandardControlField<CustomizeXButton>(width: null,
-                label: "",
-                value: "Cancel",
-                strBaseID: "btnCancel");
-            CustomizeXButton btnSave = ModGenPub.FntBuildStandardControlField<CustomizeXButton>(width: null,
-                label: "",
-                value: "Save",
-                strBaseID: "btnSave");
+            CustomizeXButton btnCancel = ModGenPub.FntBuildStandardControlField<CustomizeXButton>(varPlaceholder: null,
+                varDBNm: "",
+                varValue: "Cancel",
+                varBaseID: "btnCancel");
+            CustomizeXButton btnSave = ModGenPub.FntBuildStandardControlField<CustomizeXButton>(varPlaceholder: null,
+                varDBNm: "",
+                varValue: "Save",
+                varBaseID: "btnSave");
 
             // The true argument makes these rows visible. The default would hide them.
             CustomizeXPanel pnlGender = this.FntGenerateComboBoxRow(FontAwesome.FAVenusMars, this.cmbGender, true);
             CustomizeXPanel pnlState = this.FntGenerateComboBoxRow(FontAwesome.FAFlag, this.cmbStateNm, true);
             CustomizeXPanel pnlCountry = this.FntGenerateComboBoxRow(FontAwesome.FAGlobe, this.cmbCountryNm, true);
-            var pnlInfo = ModGenPub.FntBuildGroupPanel(title: "Edit User Profile",
-                contents: ModGenPub.FntBuildGroupBodyPanel(new List<View>
+            var pnlInfo = ModGenPub.FntBuildGroupPanel(varGroupNm: "Edit User Profile",
+                vwBody: ModGenPub.FntBuildGroupBodyPanel(new List<View>
                 {
-                    ModGenPub.FntBuildFormGroup(groupTitle: "Personal Information",
-                        groupContents: new List<View>()
+                    ModGenPub.FntBuildFormGroup(varGroupNm: "Personal Information",
+                        lstFormControls: new List<View>()
                         {
                             ModGenPub.FntBuildFormTextBox("Full Name", 
                                 "varUserNm", 
@@ -256,8 +256,8 @@ namespace PROJECT2010XF.Pages
                        }
                     ),
 
-                    ModGenPub.FntBuildFormGroup(groupTitle: "Contacts",
-                        groupContents: new List<View>()
+                    ModGenPub.FntBuildFormGroup(varGroupNm: "Contacts",
+                        lstFormControls: new List<View>()
                         {
                             ModGenPub.FntBuildFormTextBox("Mobile Phone", 
                                 "charMobilePhone", 
@@ -266,8 +266,8 @@ namespace PROJECT2010XF.Pages
                                 "txtBillMobileTelephone"),
                        }
                     ),
-                    ModGenPub.FntBuildFormGroup(groupTitle: "Address",
-                        groupContents: new List<View>()
+                    ModGenPub.FntBuildFormGroup(varGroupNm: "Address",
+                        lstFormControls: new List<View>()
                         {
                             ModGenPub.FntBuildFormTextBox("Address Line 1", 
                                 "varAddr1", 
@@ -311,7 +311,7 @@ namespace PROJECT2010XF.Pages
                     })
                 },
                 "InsertUpdate",
-                orientation: StackOrientation.Vertical)
+                objOri: StackOrientation.Vertical)
             );
             ((CustomizeXPanel)pnlInfo.Children[1]).Children.Add(new CustomizeXLabel()
             {
@@ -327,8 +327,8 @@ namespace PROJECT2010XF.Pages
             btnSave.HorizontalOptions = LayoutOptions.FillAndExpand;
             btnCancel.TabSkip = true;
             btnSave.TabSkip = true;
-            btnCancel.Theme = Public.ModLibVariable.EnmThemeOption.Danger;
-            btnSave.Theme = Public.ModLibVariable.EnmThemeOption.Default;
+            btnCancel.Theme = Public.ModLibVariable.EnmThemeOption.DangerButton;
+            btnSave.Theme = Public.ModLibVariable.EnmThemeOption.DefaultButton;
             // The same user ID check as on the Edit button also disables Save.
             btnSave.IsEnabled = Public.ModLibVariable.charUserID != "demo@demo.example" ? true : false;
             btnSave.Clicked += (sender, e) => { this.BtnSave_Clicked(sender, e, pnlInfo); };
@@ -517,7 +517,7 @@ namespace PROJECT2010XF.Pages
             {
                 string strUserID = "", strOrigEmail = "";
                 string strCustomOption = "";
-                Public.ModLibVariable.EnmRetrieveDataBehaviour enmRetrieveDataBehaviour = Public.ModLibVariable.EnmRetrieveDataBehaviour.LastPostDataRetrieve;
+                Public.ModLibVariable.EnmRetrieveDataBehaviour enmRetrieveDataBehaviour = Public.ModLibVariable.EnmRetrieveDataBehaviour.Online;
                 // The search key is the signed-in user's intUserID, so the update targets the
                 // current user's row.
                 ObservableCollection<string> jSearchPropertyKey = new ObservableCollection<string>() { ModLibVariable.UserInfo[0]["intUserID"].ToString() };

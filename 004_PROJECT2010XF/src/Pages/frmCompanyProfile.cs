@@ -25,8 +25,8 @@ namespace PROJECT2010XF.Pages
         /// </summary>
         CustomizeXComboBox cmbStateNm = new CustomizeXComboBox() { IsVisible = false, IsEnabled = false, WidthRequest = 120 };
         CustomizeXComboBox cmbCountryNm = new CustomizeXComboBox() { IsVisible = false, IsEnabled = false, WidthRequest = 120 };
-        CustomizeXLabel lblStateName = new CustomizeXLabel() { HorizontalOptions = LayoutOptions.EndAndExpand, Theme = ModLibVariable.EnmThemeOption.Purple4 };
-        CustomizeXLabel lblCountryName = new CustomizeXLabel() { HorizontalOptions = LayoutOptions.EndAndExpand, Theme = ModLibVariable.EnmThemeOption.Purple4 };
+        CustomizeXLabel lblStateName = new CustomizeXLabel() { HorizontalOptions = LayoutOptions.EndAndExpand, Theme = ModLibVariable.EnmThemeOption.ControlField };
+        CustomizeXLabel lblCountryName = new CustomizeXLabel() { HorizontalOptions = LayoutOptions.EndAndExpand, Theme = ModLibVariable.EnmThemeOption.ControlField };
 
         public frmCompanyProfile()
         {
@@ -53,7 +53,7 @@ namespace PROJECT2010XF.Pages
             public pnlCompanyProfileAddress(CustomizeXComboBox cmbStateNm, CustomizeXComboBox cmbCountryNm, CustomizeXLabel lblStateName, CustomizeXLabel lblCountryName)
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand;
-                Theme = ModLibVariable.EnmThemeOption.Blue1;
+                Theme = ModLibVariable.EnmThemeOption.GroupBodyPanel;
                 // The two arrays are paired by index and must stay the same length and order;
                 // "State" and "Country" are matched by caption text, so renaming them stops the
                 // combos from being used.
@@ -63,8 +63,8 @@ namespace PROJECT2010XF.Pages
                 for (int i = 0; i < strLabelName.Length; i++)
                 {
                     var varFieldLayout = new List<View>();
-                    varFieldLayout.Add(new CustomizeXLabel { HorizontalOptions = LayoutOptions.StartAndExpand, Text = strLabelName[i], FontAttributes = FontAttributes.Bold, MinimumWidthRequest = 80, WidthRequest = 80, Theme = ModLibVariable.EnmThemeOption.Grey5 });
-                    varFieldLayout.Add(new CustomizeXLabel { HorizontalOptions = LayoutOptions.Center, Theme = ModLibVariable.EnmThemeOption.Grey5, Text = ":" });
+                    varFieldLayout.Add(new CustomizeXLabel { HorizontalOptions = LayoutOptions.StartAndExpand, Text = strLabelName[i], FontAttributes = FontAttributes.Bold, MinimumWidthRequest = 80, WidthRequest = 80, Theme = ModLibVariable.EnmThemeOption.ControlLabel });
+                    varFieldLayout.Add(new CustomizeXLabel { HorizontalOptions = LayoutOptions.Center, Theme = ModLibVariable.EnmThemeOption.ControlLabel, Text = ":" });
                     if (strLabelName[i] == "State")
                     {
                         cmbStateNm.DatabaseFieldName = strFieldName[i];
@@ -77,7 +77,7 @@ namespace PROJECT2010XF.Pages
                     }
                     else
                     {
-                        var varLbl = new CustomizeXLabel { HorizontalOptions = LayoutOptions.EndAndExpand, DatabaseFieldName = strFieldName[i], Theme = ModLibVariable.EnmThemeOption.Purple4, WidthRequest = 250 };
+                        var varLbl = new CustomizeXLabel { HorizontalOptions = LayoutOptions.EndAndExpand, DatabaseFieldName = strFieldName[i], Theme = ModLibVariable.EnmThemeOption.ControlField, WidthRequest = 250 };
                         // Only e-mail, website, phone and address get tap handlers; the other
                         // values are plain text.
                         if (varLbl.DatabaseFieldName == "varOfficeEmail")
@@ -119,7 +119,7 @@ namespace PROJECT2010XF.Pages
                 }
                 catch (Exception ex)
                 {
-                    ModLibPublic.ParentContentPage(this).MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Blocking);
+                    ModLibPublic.ParentContentPage(this).MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Danger);
                 }
             }
 
@@ -132,7 +132,7 @@ namespace PROJECT2010XF.Pages
                 }
                 catch (Exception ex)
                 {
-                    ModLibPublic.ParentContentPage(this).MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Blocking);
+                    ModLibPublic.ParentContentPage(this).MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Danger);
                 }
             }
 
@@ -174,7 +174,7 @@ namespace PROJECT2010XF.Pages
             }
             catch (Exception ex)
             {
-                MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Blocking);
+                MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Danger);
             }
         }
 
@@ -224,7 +224,7 @@ namespace PROJECT2010XF.Pages
         {
             try
             {
-                var varSelectedData = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.ExactMatch,
+                var varSelectedData = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.Online,
                     new ObservableCollection<string> { "0" }, new ObservableCollection<string> { "InsertUpdate" }, new ObservableCollection<string> { null }, new ObservableCollection<string> { null },
                     new ObservableCollection<string> { "SubSearchByIDSelect" }, new ObservableCollection<string> { "MeteorLibrary.clsCom" }, new ObservableCollection<string> { null }, new ObservableCollection<string> { null },
                     new ObservableCollection<int> { 0 }, new ObservableCollection<string> { null }, new ObservableCollection<int> { 0 }, new ObservableCollection<int> { 0 },
@@ -237,7 +237,7 @@ namespace PROJECT2010XF.Pages
             }
             catch (Exception ex)
             {
-                MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Blocking);
+                MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Danger);
             }
         }
     }

@@ -47,7 +47,7 @@ namespace PROJECT2010XF.Pages
         {
             #region Panel
 
-            CustomizeXButton btnRetrieve = new CustomizeXButton { Text = "Retrieve Password", BaseID = "btnRetrieve", TabSkip = true, Theme = ModLibVariable.EnmThemeOption.Green, VerticalOptions = LayoutOptions.End };
+            CustomizeXButton btnRetrieve = new CustomizeXButton { Text = "Retrieve Password", BaseID = "btnRetrieve", TabSkip = true, Theme = ModLibVariable.EnmThemeOption.SuccessButton, VerticalOptions = LayoutOptions.End };
 
             const string varBaseID = "SearchProperty";
             CustomizeXPanel pnlEmail = ModProjectPublic.FntGenerateGroupPanel("Email Address:", new List<View>
@@ -80,9 +80,9 @@ namespace PROJECT2010XF.Pages
 
             #region Panel 2
             #region left
-            CustomizeXButton btnVerify = new CustomizeXButton { Text = "Verify", BaseID = "btnVerify", TabSkip = true, Theme = ModLibVariable.EnmThemeOption.Green };
-            CustomizeXButton btnBack = new CustomizeXButton { Text = "Back", BaseID = "btnBack", TabSkip = true, Theme = ModLibVariable.EnmThemeOption.Green };
-            CustomizeXButton btnRetry = new CustomizeXButton { Text = "Resend Code to Email", BaseID = "btnRetry", TabSkip = true, Theme = ModLibVariable.EnmThemeOption.Green, IsEnabled = false };
+            CustomizeXButton btnVerify = new CustomizeXButton { Text = "Verify", BaseID = "btnVerify", TabSkip = true, Theme = ModLibVariable.EnmThemeOption.SuccessButton };
+            CustomizeXButton btnBack = new CustomizeXButton { Text = "Back", BaseID = "btnBack", TabSkip = true, Theme = ModLibVariable.EnmThemeOption.SuccessButton };
+            CustomizeXButton btnRetry = new CustomizeXButton { Text = "Resend Code to Email", BaseID = "btnRetry", TabSkip = true, Theme = ModLibVariable.EnmThemeOption.SuccessButton, IsEnabled = false };
 
             // The six boxes are read in order by SubCodeGenerate, so their BaseIDs must stay
             // txtCode1 through txtCode6.
@@ -154,7 +154,7 @@ namespace PROJECT2010XF.Pages
             #region Panel
 
             const string varBaseID = "InsertUpdate";
-            CustomizeXButton btnConfirm = new CustomizeXButton { Text = "Confirm", BaseID = "btnConfirm", TabSkip = true, Theme = ModLibVariable.EnmThemeOption.Green };
+            CustomizeXButton btnConfirm = new CustomizeXButton { Text = "Confirm", BaseID = "btnConfirm", TabSkip = true, Theme = ModLibVariable.EnmThemeOption.SuccessButton };
 
             CustomizeXPanel pnlPassword = ModProjectPublic.FntGenerateGroupPanel("Enter your new password:", new List<View>
             {
@@ -241,7 +241,7 @@ namespace PROJECT2010XF.Pages
                 btnRetrieve.IsEnabled = false;
                 #region Retrieve
                 // Stores the result in jData1, which later steps read for the user ID.
-                jData1 = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.FirstOrDefault,
+                jData1 = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.Online,
                 varFillTextValue: new ObservableCollection<string> { varEmail },
                 varDatabaseTableName: new ObservableCollection<string> { "InsertUpdate" },
                 varDatabaseFieldName: new ObservableCollection<string> { "intUserID", "charEmail" },
@@ -262,7 +262,7 @@ namespace PROJECT2010XF.Pages
                 #endregion
 
                 #region Control
-                MessageControl.SubSetMessage("Success", "Verification code has been sent to your email.", ModLibVariable.EnmMessageType.Affirmative, true);
+                MessageControl.SubSetMessage("Success", "Verification code has been sent to your email.", ModLibVariable.EnmMessageType.Success, true);
 
                 // Gives the success message time to show before the panel changes.
                 await Task.Delay(2000);
@@ -278,7 +278,7 @@ namespace PROJECT2010XF.Pages
             }
             catch (Exception exc)
             {
-                MessageControl.SubSetMessage("Warning", exc.Message, ModLibVariable.EnmMessageType.Exception, true);
+                MessageControl.SubSetMessage("Warning", exc.Message, ModLibVariable.EnmMessageType.Danger, true);
             }
             finally
             {
@@ -305,7 +305,7 @@ namespace PROJECT2010XF.Pages
             {
                 btnVerify.IsEnabled = false;
                 #region Retrieve
-                await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.FirstOrDefault,
+                await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.Online,
                 varFillTextValue: new ObservableCollection<string> { jData1[0][0]["intUserID"] + "," + varResetPasswordTokenKeyIn },
                 varDatabaseTableName: new ObservableCollection<string> { "InsertUpdate" },
                 varDatabaseFieldName: new ObservableCollection<string> { null },
@@ -327,7 +327,7 @@ namespace PROJECT2010XF.Pages
 
                 #region Control
                 MessageControl.SubSetMessage("Success", "Verification successful! We will redirect you to password change page shortly",
-                                             ModLibVariable.EnmMessageType.Affirmative, true);
+                                             ModLibVariable.EnmMessageType.Success, true);
 
                 await Task.Delay(2000);
 
@@ -339,7 +339,7 @@ namespace PROJECT2010XF.Pages
             {
                 // The exception text is not shown here. Every failure, including network errors,
                 // reads as an invalid code.
-                MessageControl.SubSetMessage("Warning", "Invalid verification code. Please try again.", ModLibVariable.EnmMessageType.Exception, true);
+                MessageControl.SubSetMessage("Warning", "Invalid verification code. Please try again.", ModLibVariable.EnmMessageType.Danger, true);
             }
             finally
             {
@@ -372,7 +372,7 @@ namespace PROJECT2010XF.Pages
             {
                 btnRetry.IsEnabled = false;
                 #region Retrieve
-                await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.FirstOrDefault,
+                await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.Online,
                 varFillTextValue: new ObservableCollection<string> { varEmail },
                 varDatabaseTableName: new ObservableCollection<string> { "InsertUpdate" },
                 varDatabaseFieldName: new ObservableCollection<string> { "intUserID" },
@@ -393,7 +393,7 @@ namespace PROJECT2010XF.Pages
                 #endregion
 
                 #region Control
-                MessageControl.SubSetMessage("Success", "A new verification code has been sent to your email.", ModLibVariable.EnmMessageType.Affirmative, true);
+                MessageControl.SubSetMessage("Success", "A new verification code has been sent to your email.", ModLibVariable.EnmMessageType.Success, true);
 
                 // Resend stays off for 15 seconds after each successful resend.
                 await Task.Delay(15000);
@@ -403,7 +403,7 @@ namespace PROJECT2010XF.Pages
             }
             catch (Exception exc)
             {
-                MessageControl.SubSetMessage("Warning", exc.Message, ModLibVariable.EnmMessageType.Exception, true);
+                MessageControl.SubSetMessage("Warning", exc.Message, ModLibVariable.EnmMessageType.Danger, true);
             }
         }
 
@@ -437,7 +437,7 @@ namespace PROJECT2010XF.Pages
                 #endregion
 
                 #region Retrieve
-                await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.FirstOrDefault,
+                await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.Online,
                 varFillTextValue: new ObservableCollection<string> { "True" },
                 varDatabaseTableName: new ObservableCollection<string> { "InsertUpdate" },
                 varDatabaseFieldName: new ObservableCollection<string> { null },
@@ -458,7 +458,7 @@ namespace PROJECT2010XF.Pages
                 #endregion
 
                 #region Control
-                MessageControl.SubSetMessage("Success", "Password has been changed. Now you can login with your new password.", ModLibVariable.EnmMessageType.Affirmative, true);
+                MessageControl.SubSetMessage("Success", "Password has been changed. Now you can login with your new password.", ModLibVariable.EnmMessageType.Success, true);
 
                 // Leaves the success message on screen before the page is replaced.
                 await Task.Delay(3000);
@@ -470,7 +470,7 @@ namespace PROJECT2010XF.Pages
             }
             catch (Exception exc)
             {
-                MessageControl.SubSetMessage("Warning", exc.Message, ModLibVariable.EnmMessageType.Exception, true);
+                MessageControl.SubSetMessage("Warning", exc.Message, ModLibVariable.EnmMessageType.Danger, true);
             }
             finally
             {

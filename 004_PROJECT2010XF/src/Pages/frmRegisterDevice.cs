@@ -57,14 +57,14 @@ namespace PROJECT2010XF.Pages
                 Spacing = 10, 
                 Children = 
                 {
-                    new CustomizeXLabel() { Text = "Please provide a phone number for activation.", Theme = ModLibVariable.EnmThemeOption.PrimaryTextColorStyle },
+                    new CustomizeXLabel() { Text = "Please provide a phone number for activation.", Theme = ModLibVariable.EnmThemeOption.ControlField },
 
                     new CustomizeXPanel() { 
                         Spacing = 5,
                         Children = 
                         {
-                            new CustomizeXLabel() { Text = "Device ID", Theme = ModLibVariable.EnmThemeOption.TitleTextColorStyleMedium, FontSize = 14 },
-                            new CustomizeXLabel() { FillControlValue = ModLibPublic.FntRetrieveDeviceID(), DatabaseFieldName = "varDeviceID", Theme = ModLibVariable.EnmThemeOption.PrimaryTextColorStyle },
+                            new CustomizeXLabel() { Text = "Device ID", Theme = ModLibVariable.EnmThemeOption.ControlLabel, FontSize = 14 },
+                            new CustomizeXLabel() { FillControlValue = ModLibPublic.FntRetrieveDeviceID(), DatabaseFieldName = "varDeviceID", Theme = ModLibVariable.EnmThemeOption.ControlField },
                         }
                     },
 
@@ -72,8 +72,8 @@ namespace PROJECT2010XF.Pages
                         Spacing = 5, 
                         Children = 
                         {
-                            new CustomizeXLabel() { Text = "Device Model", Theme = ModLibVariable.EnmThemeOption.TitleTextColorStyleMedium, FontSize = 14 },
-                            new CustomizeXLabel() { FillControlValue = ModLibPublic.FntRetrieveDeviceMode(), DatabaseFieldName = "varDeviceModel", Theme = ModLibVariable.EnmThemeOption.PrimaryTextColorStyle},
+                            new CustomizeXLabel() { Text = "Device Model", Theme = ModLibVariable.EnmThemeOption.ControlLabel, FontSize = 14 },
+                            new CustomizeXLabel() { FillControlValue = ModLibPublic.FntRetrieveDeviceMode(), DatabaseFieldName = "varDeviceModel", Theme = ModLibVariable.EnmThemeOption.ControlField},
                         }
                     },
 
@@ -87,7 +87,7 @@ namespace PROJECT2010XF.Pages
 
                     new CustomizeXButton()
                     {
-                        Theme = ModLibVariable.EnmThemeOption.PositiveButtonStyle,
+                        Theme = ModLibVariable.EnmThemeOption.SuccessButton,
                         Text = "Register Now",
                         ActionOnClicked = btnRegisterNow_Click,
                     },
@@ -102,7 +102,7 @@ namespace PROJECT2010XF.Pages
                 Padding = new Thickness(30), 
                 Spacing = 10, 
                 Children = {
-                    new CustomizeXLabel() { Text = "Please contact Orbitware to complete the activation process.\n\nContact: +000 5550 0100", Theme = ModLibVariable.EnmThemeOption.PrimaryTextColorStyle},
+                    new CustomizeXLabel() { Text = "Please contact Orbitware to complete the activation process.\n\nContact: +000 5550 0100", Theme = ModLibVariable.EnmThemeOption.ControlField},
 
 					new CustomizeXPanel
 					{ 
@@ -110,8 +110,8 @@ namespace PROJECT2010XF.Pages
 						Orientation = StackOrientation.Horizontal,
 
                         Children = {
-                            new CustomizeXButton { HorizontalOptions=LayoutOptions.FillAndExpand, Theme = ModLibVariable.EnmThemeOption.PositiveButtonStyle, Text = "Demo Login", ActionOnClicked = btnDemo_Click },
-                            new CustomizeXButton { HorizontalOptions=LayoutOptions.FillAndExpand, Theme = ModLibVariable.EnmThemeOption.NegativeButtonStyle, Text = "Exit Now", ActionOnClicked = btnExit_Click },
+                            new CustomizeXButton { HorizontalOptions=LayoutOptions.FillAndExpand, Theme = ModLibVariable.EnmThemeOption.SuccessButton, Text = "Demo Login", ActionOnClicked = btnDemo_Click },
+                            new CustomizeXButton { HorizontalOptions=LayoutOptions.FillAndExpand, Theme = ModLibVariable.EnmThemeOption.DangerButton, Text = "Exit Now", ActionOnClicked = btnExit_Click },
 						},
 					},
                 },
@@ -120,8 +120,8 @@ namespace PROJECT2010XF.Pages
             // Tab order here is the display order, so pnlInfo is the first page shown unless the
             // constructor switches to pnlMessage.
             ModLibPublic.AddRange(tctMain.TabPages, new CustomizeXTabPagesCollection[] {
-                    new CustomizeXTabPagesCollection(pnlInfo, ModLibVariable.EnmTabControlSwipeBehaviour.Hide, "Registration", true),
-                    new CustomizeXTabPagesCollection(pnlMessage, ModLibVariable.EnmTabControlSwipeBehaviour.Hide, "Message", true),
+                    new CustomizeXTabPagesCollection(pnlInfo, ModLibVariable.EnmTabControlSwipeBehaviour.None, "Registration", true),
+                    new CustomizeXTabPagesCollection(pnlMessage, ModLibVariable.EnmTabControlSwipeBehaviour.None, "Message", true),
             });
 
             // Add the main tab items for the content view			
@@ -157,7 +157,7 @@ namespace PROJECT2010XF.Pages
                 var  lstReturnJson = await ModLibPublic.FntGeneralRetrieveData(this,
                                                                     CancelToken,
                                                                     ModLibVariable.GalrelioServiceUrl,
-                                                                    ModLibVariable.EnmRetrieveDataBehaviour.MessageDisplayBehaviour,
+                                                                    ModLibVariable.EnmRetrieveDataBehaviour.Online,
                                                                     new ObservableCollection<String> { null },
                                                                     new ObservableCollection<String> { "InsertUpdate" },
                                                                     new ObservableCollection<String> { null },
@@ -181,7 +181,7 @@ namespace PROJECT2010XF.Pages
 			{
                 // Any exception is shown to the user and the form stays on the info tab so the
                 // number can be corrected and sent again.
-                MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Exclamation, true);
+                MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Warning, true);
 			}
 			finally
 			{

@@ -73,7 +73,7 @@ namespace PROJECT2010XF.Pages
 				//Retrieve Object ID to Edit
 				{
 					string varClass = ModLibVariable.ServiceUrl;
-					ModLibVariable.EnmRetrieveDataBehaviour IntRetrieveDataBehaviour = ModLibVariable.EnmRetrieveDataBehaviour.DirectRetrieveNormal;
+					ModLibVariable.EnmRetrieveDataBehaviour IntRetrieveDataBehaviour = ModLibVariable.EnmRetrieveDataBehaviour.Online;
 
 					ObservableCollection<string> varStandardPostStringArray = new ObservableCollection<string>(){"true"}; 
 					ObservableCollection<string> varTableNameArray = new ObservableCollection<string>(){"SearchProperty"}; 
@@ -169,7 +169,7 @@ namespace PROJECT2010XF.Pages
 			}catch (Exception ex) {
 				// Because SubGenerateData is async void, this catch is the only place its failures
 				// surface; without it they would escape to the caller's synchronization context.
-				MessageControl.SubSetMessage ("Warning", ex.Message, ModLibVariable.EnmMessageType.ErrorMessage);
+				MessageControl.SubSetMessage ("Warning", ex.Message, ModLibVariable.EnmMessageType.Danger);
 			}
 		}
 	}

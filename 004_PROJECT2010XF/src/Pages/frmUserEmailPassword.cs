@@ -107,7 +107,7 @@ namespace PROJECT2010XF.Pages
 					};
 
 					//FCOData
-					ObservableCollection<JArray> FCOData = await ModLibPublic.FntGeneralRetrieveData (cpgUserEmailPassword, cpgUserEmailPassword.CancelToken, String.Empty, ModLibVariable.EnmRetrieveDataBehaviour.DirectRetrieveNormal,
+					ObservableCollection<JArray> FCOData = await ModLibPublic.FntGeneralRetrieveData (cpgUserEmailPassword, cpgUserEmailPassword.CancelToken, String.Empty, ModLibVariable.EnmRetrieveDataBehaviour.Online,
 						new ObservableCollection<string>{ModLibVariable.UserInfo[0]["intUserID"] + String.Empty + "," + txtNewPassword.Text + ",True"}, 
 						new ObservableCollection<string>{"SearchProperty"}, 
 						new ObservableCollection<string>{null}, 
@@ -126,9 +126,9 @@ namespace PROJECT2010XF.Pages
 						}
 					);
 
-					// After the server call, the local "Login" data is processed and the app
+					// After the server call, the saved "Login" row is deleted and the app
 					// returns to the login page, so the user signs in again with the new password.
-					ModLibVariable.SQLiteDatabase.SubProcessData (ModLibVariable.EnmQueryType.DatabaseCommandWithParameters, "Login");
+					ModLibVariable.SQLiteDatabase.SubProcessData (ModLibVariable.EnmQueryType.DELETE, "Login");
 
 					// Replacing MainPage drops the current navigation stack.
 					Application.Current.MainPage = new NavigationPage (ModProjectVariable.frmLoginLoad);
@@ -136,7 +136,7 @@ namespace PROJECT2010XF.Pages
 				catch (Exception ex) {
 					// SubSavePassword is async void, so errors from the request, a missing
 					// UserInfo row or a missing text box are reported only here.
-					cpgUserEmailPassword.MessageControl.SubSetMessage ("Warning", ex.Message, ModLibVariable.EnmMessageType.ErrorMessage);
+					cpgUserEmailPassword.MessageControl.SubSetMessage ("Warning", ex.Message, ModLibVariable.EnmMessageType.Danger);
 				}
 			}
 
@@ -225,9 +225,9 @@ namespace PROJECT2010XF.Pages
 					btnCancel.TabSkip = true;
 					btnSave.TabSkip = true;
 							
-					btnEdit.Theme = ModLibVariable.EnmThemeOption.ButtonEditStandardCancel;
-					btnCancel.Theme = ModLibVariable.EnmThemeOption.ButtonCancelStandardCancel;
-					btnSave.Theme = ModLibVariable.EnmThemeOption.ButtonSaveStandardCancel;
+					btnEdit.Theme = ModLibVariable.EnmThemeOption.SuccessButton;
+					btnCancel.Theme = ModLibVariable.EnmThemeOption.DangerButton;
+					btnSave.Theme = ModLibVariable.EnmThemeOption.DefaultButton;
 							
 					//pnlNewEmail
 					pnlNewEmail.IsVisible = false;

@@ -38,9 +38,9 @@ namespace PROJECT2010XF.Pages
             tctMain.TabPages.Add(new CustomizeXTabPagesCollection(new CustomizeXScrollView()
             {
                 Content = FntGenerateInfoPanel(),
-            }, EnmTabControlSwipeBehaviour.Horizontal | EnmTabControlSwipeBehaviour.Vertical, "Registration"));
+            }, EnmTabControlSwipeBehaviour.All, "Registration"));
 
-            tctMain.TabPages.Add(new CustomizeXTabPagesCollection(FntGenerateMessagePanel(),EnmTabControlSwipeBehaviour.Horizontal | EnmTabControlSwipeBehaviour.Vertical, "Message", true));
+            tctMain.TabPages.Add(new CustomizeXTabPagesCollection(FntGenerateMessagePanel(),EnmTabControlSwipeBehaviour.All, "Message", true));
 
             this.Content = tctMain;
         }
@@ -69,7 +69,7 @@ namespace PROJECT2010XF.Pages
                 // "SubForRegisterSave" on the class in ClassNameEntry. The extra option asks for
                 // rows to be cleared when inserting. Every list argument holds exactly one entry,
                 // so each index describes the same single save request.
-                var dtResult = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", EnmRetrieveDataBehaviour.SaveOnly, new ObservableCollection<string>() { null }, new ObservableCollection<string>() { "InsertUpdate" }, new ObservableCollection<string>() { null }, new ObservableCollection<string>() { varAdtnTable }, new ObservableCollection<string>() { "SubForRegisterSave" }, new ObservableCollection<string>() { ClassNameEntry }, new ObservableCollection<string> { null }, new ObservableCollection<string> { null }, new ObservableCollection<int>() { 2 }, new ObservableCollection<string>() { null }, new ObservableCollection<int>() { 0 }, new ObservableCollection<int>() { 0 }, new ObservableCollection<Layout<View>[]> { pnlFill }, listingControl, new ObservableCollection<object[,]> { new object[,] { { "ClearRowsWhenInsert" }, { true } } });
+                var dtResult = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", EnmRetrieveDataBehaviour.Online, new ObservableCollection<string>() { null }, new ObservableCollection<string>() { "InsertUpdate" }, new ObservableCollection<string>() { null }, new ObservableCollection<string>() { varAdtnTable }, new ObservableCollection<string>() { "SubForRegisterSave" }, new ObservableCollection<string>() { ClassNameEntry }, new ObservableCollection<string> { null }, new ObservableCollection<string> { null }, new ObservableCollection<int>() { 2 }, new ObservableCollection<string>() { null }, new ObservableCollection<int>() { 0 }, new ObservableCollection<int>() { 0 }, new ObservableCollection<Layout<View>[]> { pnlFill }, listingControl, new ObservableCollection<object[,]> { new object[,] { { "ClearRowsWhenInsert" }, { true } } });
                 // Switching to the message tab comes after the awaited save, so the success panel
                 // only shows once the save call has returned without throwing.
                 tctMain.SubChangeTabTo(pnlMessage);

@@ -52,7 +52,7 @@ namespace PROJECT2010XF.Pages
             }
             catch (Exception ex)
             {
-                MessageControl.SubSetMessage("Warning", ex.Message, MeteorLibraryPL.Public.ModLibVariable.EnmMessageType.Alert, true);
+                MessageControl.SubSetMessage("Warning", ex.Message, MeteorLibraryPL.Public.ModLibVariable.EnmMessageType.Warning, true);
             }
         }
         void WbView_Navigated(object sender, WebNavigatedEventArgs e)

@@ -92,7 +92,7 @@ namespace PROJECT2010XF.Public
 
             CustomizeXPanel pnlGroup =  new CustomizeXPanel()
             {
-                Theme = ModLibVariable.EnmThemeOption.GroupPanel_Default
+                Theme = ModLibVariable.EnmThemeOption.GroupBodyPanel
                 ,JsonPostDataTableName = varJsonPostDataTableName
                 ,BaseID = varBaseID
                 , Children = 
@@ -189,7 +189,7 @@ namespace PROJECT2010XF.Public
             CustomizeXTabControl tcContent = new CustomizeXTabControl()
                 {
                     BaseID = varBaseID
-                    , Theme = ModLibVariable.EnmThemeOption.TabControl_Default
+                    , Theme = ModLibVariable.EnmThemeOption.Tab
                     , TabHeaderButtonSelectedBackgroundColor = ModGenPub.MeteorColor.PrimaryDark
                     , TabHeaderBackgroundColor = ModGenPub.MeteorColor.Primary
                     , TabHeaderButtonBackgroundColor = Color.Transparent

@@ -90,7 +90,7 @@ namespace PROJECT2010XF.ReportBase
                 , FontFamily = FontAwesome.FontFamily
                     , Text = FontAwesome.FASearch
                 /* Theme */
-                , Theme = ModLibVariable.EnmThemeOption.Sec_Btn_Icon
+                , Theme = ModLibVariable.EnmThemeOption.DefaultButton
                 /* Event Handler */
                 , ActionOnClicked = btnSearch_Clicked
             });
@@ -119,7 +119,7 @@ namespace PROJECT2010XF.ReportBase
                 var lstGridView = (await ModLibPublic.FntGeneralRetrieveData(this,
                    CancelToken
                     , ""
-                    , ModLibVariable.EnmRetrieveDataBehaviour.Single_Param_Single_Table
+                    , ModLibVariable.EnmRetrieveDataBehaviour.Online
                     , new ObservableCollection<string>()
                     {
                          varSPNm + "," + varDTNm
@@ -185,7 +185,7 @@ namespace PROJECT2010XF.ReportBase
             }
             catch (Exception e)
             {
-                this.MessageControl.SubSetMessage("Warning", e.Message, ModLibVariable.EnmMessageType.Error_Message, true);
+                this.MessageControl.SubSetMessage("Warning", e.Message, ModLibVariable.EnmMessageType.Danger, true);
             }
         }
 
@@ -220,7 +220,7 @@ namespace PROJECT2010XF.ReportBase
                         }
                         catch (Exception ex)
                         {
-                            this.MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Error_Message, true);
+                            this.MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Danger, true);
                         }
                     };
 
@@ -238,7 +238,7 @@ namespace PROJECT2010XF.ReportBase
                 {
                     MaxColumns = 1
                     , ItemTemplate = new DataTemplate(FntGenerateViewCell)
-                    , Theme = ModLibVariable.EnmThemeOption.Default_GridView
+                    , Theme = ModLibVariable.EnmThemeOption.Repeater
                 })
             {
                 // A page size of 99999 keeps a typical result on a single page.
@@ -246,7 +246,7 @@ namespace PROJECT2010XF.ReportBase
                 , VerticalOptions = LayoutOptions.FillAndExpand
                 , BackgroundColor = ModGenPub.MeteorColor.WindowBackground
                 , ShowRecordHeader = true
-                , SelectMethod = ModLibVariable.EnmDataGridSelectMethod.Select_Single
+                , SelectMethod = ModLibVariable.EnmDataGridSelectMethod.Single
                 , PagePerCount = 99999
                 , SelectedHighlight = true
                 , SelectedCheck = false
@@ -261,7 +261,7 @@ namespace PROJECT2010XF.ReportBase
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand
                 , Orientation = StackOrientation.Horizontal
-                , Theme = ModLibVariable.EnmThemeOption.Default_ViewCell
+                , Theme = ModLibVariable.EnmThemeOption.RepeaterItems
             };
         }
 
@@ -274,7 +274,7 @@ namespace PROJECT2010XF.ReportBase
             return new CustomizeXPanel()
             {
                 Orientation = StackOrientation.Horizontal
-                , Theme = ModLibVariable.EnmThemeOption.Default_Panel
+                , Theme = ModLibVariable.EnmThemeOption.SearchPanel
                 , JsonPostDataTableName = "SearchProperty_Input"
             };
         }

@@ -14,7 +14,7 @@ using UNDI509XF.UserControl.Undi;
 using Xamarin.Forms;
 
 using static MeteorLibraryPL.Public.ModLibVariable;
-using static UNDI509XF.Public.ModUNDIVariable;
+using static UNDI509XF.Public.ModUndiVariable;
 
 namespace UNDI509XF.Material
 {
@@ -74,7 +74,7 @@ namespace UNDI509XF.Material
             }
             catch (Exception ex)
             {
-                MessageControl.SubSetMessage("FrmSelectedStockNews_Shown", ex.Message, EnmMessageType.Error, true);
+                MessageControl.SubSetMessage("FrmSelectedStockNews_Shown", ex.Message, EnmMessageType.Danger, true);
             }
         }
         CustomizeXPanel pnlMessageEntryPanel;
@@ -107,7 +107,7 @@ namespace UNDI509XF.Material
                 Text = "Reject",
                 BaseID = "btnReject",
                 TabSkip = true,
-                Theme = EnmThemeOption.Red,
+                Theme = EnmThemeOption.DangerButton,
 
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 HeightRequest = 45,
@@ -117,7 +117,7 @@ namespace UNDI509XF.Material
                 Text = "Agree",
                 BaseID = "btnAgree",
                 TabSkip = true,
-                Theme = EnmThemeOption.Confirm,
+                Theme = EnmThemeOption.SuccessButton,
 
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 HeightRequest = 45,
@@ -160,7 +160,7 @@ namespace UNDI509XF.Material
                     }
                     catch (Exception ex)
                     {
-                        MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Error, true);
+                        MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Danger, true);
                     }
                 });
             };
@@ -175,7 +175,7 @@ namespace UNDI509XF.Material
                     }
                     catch (Exception ex)
                     {
-                        MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Error, true);
+                        MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Danger, true);
                     }
                 });
             };
@@ -245,7 +245,7 @@ namespace UNDI509XF.Material
                     this,
                     CancelToken,
                     "",
-                    EnmRetrieveDataBehaviour.JsonDataHandling,
+                    EnmRetrieveDataBehaviour.Online,
                     new ObservableCollection<string> { null },
                     new ObservableCollection<string> { "InsertUpdate" },
                     new ObservableCollection<string> { "intMessageNo", },
@@ -271,7 +271,7 @@ namespace UNDI509XF.Material
             }
             catch (Exception ex)
             {
-                MessageControl.SubSetMessage("Warning", ex.Message, EnmMessageType.Error, true);
+                MessageControl.SubSetMessage("Warning", ex.Message, EnmMessageType.Danger, true);
             }
             finally
             {
@@ -313,7 +313,7 @@ namespace UNDI509XF.Material
                     this,
                     CancelToken,
                     "",
-                    EnmRetrieveDataBehaviour.JsonDataHandling,
+                    EnmRetrieveDataBehaviour.Online,
                     new ObservableCollection<string> { null, },
                     new ObservableCollection<string> { "SearchProperty", },
                     new ObservableCollection<string> { "blnIsHost,intRecordCount,intMessageNo,varCode,dtCreatedDate,varMessage", },
@@ -341,7 +341,7 @@ namespace UNDI509XF.Material
             }
             catch (Exception ex)
             {
-                MessageControl.SubSetMessage("Warning", ex.Message, EnmMessageType.Error, true);
+                MessageControl.SubSetMessage("Warning", ex.Message, EnmMessageType.Danger, true);
             }
         }
     }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using MeteorGeneralXF;
-using MeteorGeneralXF.BaseClass;
 using MeteorGeneralXF.CustomControl;
 using MeteorGeneralXF.Public;
 using MeteorLibraryPL.Class;
@@ -43,7 +42,7 @@ namespace UNDI509XF.Pages
                 Text = "       Driver       ",
                 BaseID = "btnDriver",
                 TabSkip = true,
-                Theme = EnmThemeOption.Minor,
+                Theme = EnmThemeOption.DefaultButton,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
             };
             CustomizeXButton btnGuest = new CustomizeXButton()
@@ -51,7 +50,7 @@ namespace UNDI509XF.Pages
                 Text = "   Passenger   ",
                 BaseID = "btnGuest",
                 TabSkip = true,
-                Theme = EnmThemeOption.Primary,
+                Theme = EnmThemeOption.PrimaryButton,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
             };
             // Hidden; this holds the role that is saved and loaded as blnIsDriver, while the two
@@ -78,24 +77,24 @@ namespace UNDI509XF.Pages
             // Starts hidden to match the default Passenger role shown by the button themes above.
             CustomizeXPanel pnlCapacity = ModGenPub.FntBuildGroupPanel("Vehicle Capacity (Exlude yourself)", ModGenPub.FntBuildGroupBodyPanel(new List<View>() { ModGenPub.FntBuildGroupRowPanel(FontAwesome.FACalculator, "", txtTotalGuest) }, "")); pnlCapacity.IsVisible = false;
 
-            CustomizeXPanel pnlDepart = ModGenPub.FntBuildGroupPanel("Departure Info", ModGenPub.FntBuildGroupBodyPanel(new List<View>() { ModGenPub.FntBuildGroupRowPanel(FontAwesome.FACalendar, "Date", dtpDepartDate,intLabelWidth) ,
-            ModGenPub.FntBuildGroupRowPanel(FontAwesome.FAGlobe, "From", cboFromCountry,intLabelWidth),ModGenPub.FntBuildGroupRowPanel(FontAwesome.FAMapMarker, "PostCode", txtFromPostCode,intLabelWidth)}));
-            CustomizeXPanel pnlArrive = ModGenPub.FntBuildGroupPanel("Arrival Info", ModGenPub.FntBuildGroupBodyPanel(new List<View>() { ModGenPub.FntBuildGroupRowPanel(FontAwesome.FAMapMarker, "PostCode", txtToPostCode,intLabelWidth) }));
+            CustomizeXPanel pnlDepart = ModGenPub.FntBuildGroupPanel("Departure Info", ModGenPub.FntBuildGroupBodyPanel(new List<View>() { ModGenPub.FntBuildGroupRowPanel(FontAwesome.FACalendar, "Date", dtpDepartDate, intLabelWidth: intLabelWidth) ,
+            ModGenPub.FntBuildGroupRowPanel(FontAwesome.FAGlobe, "From", cboFromCountry, intLabelWidth: intLabelWidth),ModGenPub.FntBuildGroupRowPanel(FontAwesome.FAMapMarker, "PostCode", txtFromPostCode, intLabelWidth: intLabelWidth)}));
+            CustomizeXPanel pnlArrive = ModGenPub.FntBuildGroupPanel("Arrival Info", ModGenPub.FntBuildGroupBodyPanel(new List<View>() { ModGenPub.FntBuildGroupRowPanel(FontAwesome.FAMapMarker, "PostCode", txtToPostCode, intLabelWidth: intLabelWidth) }));
             #endregion
 
             //On Click
             #region Lambda Action
             btnDriver.Clicked += (a, b) =>
             {
-                btnGuest.Theme = EnmThemeOption.Minor;
-                btnDriver.Theme = EnmThemeOption.Primary;
+                btnGuest.Theme = EnmThemeOption.DefaultButton;
+                btnDriver.Theme = EnmThemeOption.PrimaryButton;
                 chkIsDriver.IsToggled = true;
                 pnlCapacity.IsVisible = true;
             };
             btnGuest.Clicked += (a, b) =>
             {
-                btnGuest.Theme = EnmThemeOption.Primary;
-                btnDriver.Theme = EnmThemeOption.Minor;
+                btnGuest.Theme = EnmThemeOption.PrimaryButton;
+                btnDriver.Theme = EnmThemeOption.DefaultButton;
                 chkIsDriver.IsToggled = false;
                 pnlCapacity.IsVisible = false;
                 // A passenger has no vehicle, so any capacity typed while Driver was chosen is
@@ -109,14 +108,14 @@ namespace UNDI509XF.Pages
             {
                 if (chkIsDriver.IsToggled)
                 {
-                    btnGuest.Theme = EnmThemeOption.Minor;
-                    btnDriver.Theme = EnmThemeOption.Primary;
+                    btnGuest.Theme = EnmThemeOption.DefaultButton;
+                    btnDriver.Theme = EnmThemeOption.PrimaryButton;
                     pnlCapacity.IsVisible = true;
                 }
                 else
                 {
-                    btnGuest.Theme = EnmThemeOption.Primary;
-                    btnDriver.Theme = EnmThemeOption.Minor;
+                    btnGuest.Theme = EnmThemeOption.PrimaryButton;
+                    btnDriver.Theme = EnmThemeOption.DefaultButton;
                     pnlCapacity.IsVisible = false;
                     txtTotalGuest.FillControlValue = 0;
                 }
@@ -154,7 +153,7 @@ namespace UNDI509XF.Pages
                 // The mode is 2 when intAskNo is 0 and 3 otherwise, so the same FntSave call is
                 // used both to create the first request and to update the saved one. The whole
                 // main panel is passed so every control in the "InsertUpdate" table is posted.
-                ObservableCollection<JArray> arrResult = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", EnmRetrieveDataBehaviour.ByServer,
+                ObservableCollection<JArray> arrResult = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", EnmRetrieveDataBehaviour.Online,
                     new ObservableCollection<string>() { null }, new ObservableCollection<string>() { "InsertUpdate" },
                     new ObservableCollection<string>() { "intAskNo" }, new ObservableCollection<string>() { null },
                     new ObservableCollection<string>() { "FntSave" }, new ObservableCollection<string>() { "UNDI509Class.clsAsk" },
@@ -165,7 +164,7 @@ namespace UNDI509XF.Pages
                 // the hidden fields, so a second save from this page is sent with mode 3 rather
                 // than 2.
                 await SubRetrieveData();
-                MessageControl.SubSetMessage("Saved!", "Info update, System will match the suitable candidate and notice you once found(s)!", EnmMessageType.Information, true);
+                MessageControl.SubSetMessage("Saved!", "Info update, System will match the suitable candidate and notice you once found(s)!", EnmMessageType.Info, true);
             }
             catch (Exception ex)
             {
@@ -198,7 +197,7 @@ namespace UNDI509XF.Pages
         {
             try
             {
-                ObservableCollection<JArray> arrResult = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", EnmRetrieveDataBehaviour.ByServer,
+                ObservableCollection<JArray> arrResult = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", EnmRetrieveDataBehaviour.Online,
                 new ObservableCollection<string>() { null }, new ObservableCollection<string>() { "InsertUpdate" },
                 new ObservableCollection<string>() { "intAskNo,blnIsDriver,intFromCountry,intFromPostCode,intToPostCode,intTotalGuest,dtDepartDate,intTimeStamp" }, new ObservableCollection<string>() { null },
                 new ObservableCollection<string>() { "SubSearchByUserIDSelect" }, new ObservableCollection<string>() { "UNDI509Class.clsAsk" },

@@ -19,7 +19,7 @@ namespace UNDI509XF.Pages
             return new frmUNDIRoot();
         }
 
-        public frmUNDILogin() : base()
+        public frmUNDILogin() : base(ModLibVariable.EnmLoginMethod.UserID)
         {
             SkipLicense = true;
             AllowToRegister = false;

@@ -7,7 +7,6 @@ using Xamarin.Forms;
 using MeteorLibraryPL.Class;
 using MeteorLibraryPL.Public;
 using MeteorLibraryPL.Interface;
-using MeteorLibraryPL.Model;
 using MeteorGeneralXF.CustomControl;
 using MeteorGeneralXF.Public;
 using Newtonsoft.Json;
@@ -35,7 +34,7 @@ namespace UNDI509XF.Public
         {
             try
             {                
-                IList<clsGeneralDBModel> result = ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.Select, "CountryList");                
+                IList<clsGeneralDBModel> result = ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.SELECT, "CountryList");                
 
                 // The cached copy is used only when a row exists and no refresh is forced; an
                 // empty cache always falls through to the server fetch.
@@ -50,8 +49,8 @@ namespace UNDI509XF.Public
 
                     // The old row is deleted before the insert so the cache holds exactly one
                     // CountryList row, which is what result[0] above relies on.
-                    ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.Delete, "CountryList");
-                    ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.InsertUpdate, "CountryList", ((JArray)retrieveValue[0]).ToString());
+                    ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.DELETE, "CountryList");
+                    ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.INSERT, "CountryList", ((JArray)retrieveValue[0]).ToString());
                 }
 
                 // Runs on both the cached and fetched paths, so the ask-record flag is refreshed
@@ -93,7 +92,7 @@ namespace UNDI509XF.Public
             {
                 // A failed lookup is shown on the page and reported as false rather than thrown,
                 // so SubRetrieveGeneralData still completes and the flag reads as no record.
-                pg.MessageControl.SubSetMessage("Warning", ex.Message, EnmMessageType.Fail, true); //***MUST BE
+                pg.MessageControl.SubSetMessage("Warning", ex.Message, EnmMessageType.Danger, true); //***MUST BE
             }
             return false;
         }
@@ -163,7 +162,7 @@ namespace UNDI509XF.Public
             }
             catch (Exception ex)
             {
-                pg.MessageControl.SubSetMessage("SubGenerateMenu", ex.Message, EnmMessageType.Fail, true); //***MUST BE
+                pg.MessageControl.SubSetMessage("SubGenerateMenu", ex.Message, EnmMessageType.Danger, true); //***MUST BE
             }
         }
 
@@ -219,7 +218,7 @@ namespace UNDI509XF.Public
 
                 // Shown only after the server call returns without an exception, telling the user
                 // the other party will be notified.
-                page.MessageControl.SubSetMessage("You Agree", "You reject the carpool match, opponent will receive notification!", EnmMessageType.SuccessWarning, true); //***MUST BE
+                page.MessageControl.SubSetMessage("You Agree", "You reject the carpool match, opponent will receive notification!", EnmMessageType.Success, true); //***MUST BE
             }
             catch (Exception ex)
             {
@@ -252,7 +251,7 @@ namespace UNDI509XF.Public
                     , new ObservableCollection<int>() { 0 }
                     , new ObservableCollection<Layout<View>[]>() { new Layout<View>[] { pnlSave } }); //***MUST BE
 
-                page.MessageControl.SubSetMessage("You Agree", "You agree the carpool match, opponent will receive notification!", EnmMessageType.ImportantWarning, true); //***MUST BE
+                page.MessageControl.SubSetMessage("You Agree", "You agree the carpool match, opponent will receive notification!", EnmMessageType.Warning, true); //***MUST BE
             }
             catch (Exception ex)
             {
@@ -311,13 +310,13 @@ namespace UNDI509XF.Public
                         }
                         catch (Exception ex)
                         {
-                            pg.MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Fail, true); //***MUST BE
+                            pg.MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Danger, true); //***MUST BE
                         }
                     });
                 }
                 catch (Exception ex)
                 {
-                    pg.MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Fail, true); //***MUST BE
+                    pg.MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Danger, true); //***MUST BE
                 }
             };
             return btnAccept;
@@ -365,13 +364,13 @@ namespace UNDI509XF.Public
                         }
                         catch (Exception ex)
                         {
-                            pg.MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Fail, true); //***MUST BE
+                            pg.MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Danger, true); //***MUST BE
                         }
                     });
                 }
                 catch (Exception ex)
                 {
-                    pg.MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Fail, true); //***MUST BE
+                    pg.MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Danger, true); //***MUST BE
                 }
             };
             return btnRemove;
@@ -414,7 +413,7 @@ namespace UNDI509XF.Public
                 }
                 catch (Exception ex)
                 {
-                    pg.MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Fail, true); //***MUST BE
+                    pg.MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Danger, true); //***MUST BE
                 }
             };
             return btnChat;

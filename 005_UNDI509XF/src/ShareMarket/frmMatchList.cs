@@ -82,7 +82,7 @@ namespace UNDI509XF.ShareMarket
                                                         this,
                                                         CancelToken,
                                                         "",
-                                                        ModLibVariable.EnmRetrieveDataBehaviour.returnclassname,
+                                                        ModLibVariable.EnmRetrieveDataBehaviour.Online,
                                                         new System.Collections.ObjectModel.ObservableCollection<string>() { FunctionInput },
                                                         new System.Collections.ObjectModel.ObservableCollection<string>() { ReturnTableNameEntry },
                                                         new System.Collections.ObjectModel.ObservableCollection<string>() { ReturnColumn },
@@ -107,7 +107,7 @@ namespace UNDI509XF.ShareMarket
             }
             catch (Exception ex)
             {
-                MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Error, true);
+                MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Danger, true);
             }
         }
 
@@ -253,7 +253,7 @@ namespace UNDI509XF.ShareMarket
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 BackgroundColor = ModGenPub.MeteorColor.WindowBackground,
                 ShowRecordHeader = true,
-                SelectMethod = ModLibVariable.EnmDataGridSelectMethod.MultipleSelect,
+                SelectMethod = ModLibVariable.EnmDataGridSelectMethod.Multiple,
                 SelectedHighlight = true,
                 SelectedCheck = false,
                 PagePerCount = 20,                
@@ -414,7 +414,7 @@ namespace UNDI509XF.ShareMarket
                 {
 
                     Newtonsoft.Json.Linq.JObject objData = e.ObjectData;
-                    CustomizeXGridView objGridView = ModLibPublic.ParentGridView(pnlContainer);
+                    CustomizeXGridView objGridView = (CustomizeXGridView)ModLibPublic.ParentGridView(pnlContainer);
 
                     try
                     {
@@ -447,7 +447,7 @@ namespace UNDI509XF.ShareMarket
                     {
                         // Errors are shown on the page that holds this row, found from the row
                         // itself, not thrown back into the grid's binding.
-                        ModGenPub.ParentPage(this).MessageControl.SubSetMessage("Warning - btnOpenShareDetails_Clicked", ex.Message, ModLibVariable.EnmMessageType.Error, true);
+                        ModGenPub.ParentPage(this).MessageControl.SubSetMessage("Warning - btnOpenShareDetails_Clicked", ex.Message, ModLibVariable.EnmMessageType.Danger, true);
                     }
                 };
 
