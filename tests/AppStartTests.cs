@@ -1,13 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using AndroidHost;
-using MeteorGeneralXF.CustomControl;
 using UNDI509XF.Pages;
 using Xamarin.Forms;
 using Xunit;
@@ -31,33 +27,15 @@ namespace Tests
     public class AppStartTests
     {
         [Fact]
-        public async Task LauncherShowsLoginInNavigationPageAndItsShownShowsRetryAndWarningWithNoServer()
+        public async Task LoginPageOffersRetryWithNoServerThenLogsInToTheRootPage()
         {
-            var lsn = new TcpListener(IPAddress.Loopback, 0);
-            lsn.Start();
-            int intPort = ((IPEndPoint)lsn.LocalEndpoint).Port;
-            lsn.Stop();
-            var prxOld = HttpClient.DefaultProxy;
-            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + intPort);
-            try
-            {
-                MainLoop.EnsureStarted();
-                HostLog.Clear();
-                Launcher.Start(typeof(UNDI509XF.Droid.MainActivity));
-                for (int i = 0; i < 200 && !HostLog.Lines.Any(l => l.StartsWith("[banner]")); i++) await Task.Delay(50);
-                await MainLoop.WaitIdleAsync();
+            await AppSession.StartAsync();
 
-                var nav = Assert.IsType<NavigationPage>(Application.Current.MainPage);
-                var pg = Assert.IsType<frmUNDILogin>(nav.CurrentPage);
-                Assert.Equal("[page] frmUNDILogin \"Login\"", HostLog.Lines[0]);
-                Assert.Contains(HostLog.Lines, l => l.StartsWith("[banner] Warning - OnAppearing | "));
-                var lstButtons = await MainLoop.InvokeAsync(() => pg.AllViews.OfType<CustomizeXButton>().ToList());
-                Assert.True(lstButtons.Single(b => b.Text == "Retry").IsVisible);
-            }
-            finally
-            {
-                HttpClient.DefaultProxy = prxOld;
-            }
+            Assert.Equal("[page] frmUNDILogin \"Login\"", AppSession.NoServerLines[0]);
+            Assert.Contains(AppSession.NoServerLines, l => l.StartsWith("[banner] Warning - OnAppearing | "));
+            Assert.True(AppSession.NoServerRetryVisible);
+            Assert.Equal("frmUNDIRoot", Application.Current.MainPage.GetType().Name);
+            Assert.IsType<frmInfo>(AppSession.Current<Page>());
         }
     }
 }

@@ -113,7 +113,7 @@ namespace Tests
             cmb.FillControlValue = new JValue(1);
             Assert.Equal((0, 1L), (cmb.SelectedIndex, cmb.FillControlValue));
             cmb.FillControlValue = "9";
-            Assert.Equal(-1, cmb.FillControlValue);
+            Assert.Equal(1L, cmb.FillControlValue);
 
             var cmbGender = new CustomizeXComboBox { DisplayMember = "varDM", ValueMember = "varVM", ItemSourceJSon = JArray.Parse("[{'varDM':'Male','varVM':'M'},{'varDM':'Female','varVM':'F'}]") };
             cmbGender.FillControlValue = new JValue("F");

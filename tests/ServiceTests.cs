@@ -18,22 +18,13 @@ using R = System.Threading.Tasks.Task<System.Collections.ObjectModel.ObservableC
 namespace Tests;
 
 // One service replacement for the whole collection, reached through HttpClient.DefaultProxy.
-public class ServiceFixture : IDisposable
+public class ServiceFixture
 {
-    readonly WebApplication app;
-
     public ServiceFixture()
     {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int intPort = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        app = WebService.Program.Start(intPort);
-        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + intPort, true);
+        AppSession.UseService();
         ModLibVariable.ServiceUrl = "http://service-host.example:140/";
     }
-
-    public void Dispose() => app.StopAsync().Wait();
 }
 
 [CollectionDefinition("Service")]

@@ -94,7 +94,7 @@ namespace MeteorGeneralXF.CustomControl
         public ModLibVariable.EnmOnCompletedAction InvokeCompletedAction { get; set; } = ModLibVariable.EnmOnCompletedAction.Next;
         /// <summary>
         /// The selected row's value, or -1 when no row is selected. Setting a value selects the
-        /// row holding it (compared as text); a value no row holds clears the selection.
+        /// row holding it (compared as text); a value no row holds leaves the selection as it is.
         /// </summary>
         public object FillControlValue
         {
@@ -113,7 +113,7 @@ namespace MeteorGeneralXF.CustomControl
                 {
                     return;
                 }
-                int intIndex = -1;
+                int intIndex = SelectedIndex;
                 for (int i = 0; i < jItemSource.Count; i++)
                 {
                     if (jItemSource[i][ValueMember] != null && jItemSource[i][ValueMember].ToString() == value.ToString())

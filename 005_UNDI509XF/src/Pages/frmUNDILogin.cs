@@ -45,12 +45,12 @@ namespace UNDI509XF.Pages
             txtUserID.IsVisible = false;
             txtPassword.IsVisible = false;
             txtUserID.Text = ModLibPublic.FntRetrieveDeviceID();
+            //Business Logic
+            txtPassword.Text = "UNDI509";
 
             if (!(await FntIsUserExists())) {
                 await SubAutoCreateUser();
             }
-            //Business Logic
-            txtPassword.Text = "UNDI509";
             SubSaveLogin();
             await base.SubAppearScreen("http://service-host.example:140/");
         }
