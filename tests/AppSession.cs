@@ -80,5 +80,9 @@ namespace Tests
         }
 
         public static Task Click(Button btn) => MainLoop.InvokeAsync(() => { ((IButtonController)btn).SendClicked(); return true; });
+
+        // An element and all below it (dialogs, web views and grid cells too), and the first of type T that fits.
+        public static System.Collections.Generic.IEnumerable<Element> Walk(Element el) => new[] { el }.Concat(((IElementController)el).LogicalChildren.SelectMany(Walk));
+        public static T Find<T>(Element el, Func<T, bool> fn) where T : Element => Walk(el).OfType<T>().FirstOrDefault(fn);
     }
 }

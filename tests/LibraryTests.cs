@@ -115,9 +115,11 @@ namespace Tests
         [InlineData("A", "Print", false)]
         public void CanAccessRightFollowsAdminThenListedKey(string varStatus, string varKey, bool blnExpected)
         {
+            var (jUserInfo, jAccessRight) = (ModLibVariable.UserInfo, ModLibVariable.UserAccessRight); // the app's session, put back after
             ModLibVariable.UserInfo = JArray.Parse("[{'charStatus':'" + varStatus + "','intUserID':1}]");
             ModLibVariable.UserAccessRight = JArray.Parse("[{'varKeys':'Edit','blnHaveAR':true},{'varKeys':'Delete','blnHaveAR':false}]");
-            Assert.Equal(blnExpected, ModLibPublic.FntCanAccessRight(varKey));
+            try { Assert.Equal(blnExpected, ModLibPublic.FntCanAccessRight(varKey)); }
+            finally { (ModLibVariable.UserInfo, ModLibVariable.UserAccessRight) = (jUserInfo, jAccessRight); }
         }
 
         [Theory]

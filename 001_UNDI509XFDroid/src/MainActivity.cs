@@ -36,6 +36,9 @@ namespace UNDI509XF.Droid
 
                 //Your custom sub procedure is mandatory for all project so don't forget it.
                 ModUNDIPublic.SubInitalCode();
+
+                //Push registration: the service hands back this device's token for the push subscription.
+                AndroidHost.PushService.Register(this, MeteorGeneralXF.Public.ModGenPub.SubOnGCMRegistered);
             }
             catch (Exception ex)
             {

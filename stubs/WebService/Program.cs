@@ -30,6 +30,9 @@ public static class Program
         app.WaitForShutdown();
     }
 
+    // The store of the server started last (tests read what the app saved).
+    public static Store Current { get; private set; }
+
     // Starts the server on 127.0.0.1:intPort with a fresh store and returns it running.
     public static WebApplication Start(int intPort)
     {
@@ -37,7 +40,7 @@ public static class Program
         builder.Logging.ClearProviders();
         builder.WebHost.UseUrls("http://127.0.0.1:" + intPort);
         var app = builder.Build();
-        var store = new Store();
+        var store = Current = new Store();
         app.Run(store.SubHandle);
         app.StartAsync().GetAwaiter().GetResult();
         return app;
@@ -125,6 +128,12 @@ public class Store
             ["MeteorLibrary.clsDeviceLicense.SubByDeviceIDSelect"] = c => Rows(),
             ["MeteorLibrary.clsDeviceLicense.FntSave"] = c => throw new RefusedException("Device registration refused: the licence server accepts no new device."),
         };
+    }
+
+    // A copy of a table's rows.
+    public JObject[] FntRows(string varTable)
+    {
+        lock (T) return T[varTable].Select(r => (JObject)r.DeepClone()).ToArray();
     }
 
     #region Request

@@ -133,7 +133,7 @@ namespace PROJECT2010XF.Pages
                     {
                         btnRegister.IsEnabled = true;
                     }
-                });
+                }, null, null);
 
 
             }

@@ -162,7 +162,7 @@ namespace UNDI509XF.Material
                     {
                         MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Danger, true);
                     }
-                });
+                }, null, null);
             };
             btnAgreeMatch.Clicked += (a, b) =>
             {
@@ -177,7 +177,7 @@ namespace UNDI509XF.Material
                     {
                         MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Danger, true);
                     }
-                });
+                }, null, null);
             };
 
             return pnlControlButton;

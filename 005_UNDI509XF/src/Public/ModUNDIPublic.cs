@@ -312,7 +312,7 @@ namespace UNDI509XF.Public
                         {
                             pg.MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Danger, true); //***MUST BE
                         }
-                    });
+                    }, null, null);
                 }
                 catch (Exception ex)
                 {
@@ -366,7 +366,7 @@ namespace UNDI509XF.Public
                         {
                             pg.MessageControl.SubSetMessage("Warning - btnMoreInfo_Clicked", ex.Message, EnmMessageType.Danger, true); //***MUST BE
                         }
-                    });
+                    }, null, null);
                 }
                 catch (Exception ex)
                 {

@@ -43,6 +43,26 @@ namespace UNDI509XF.ShareMarket
 
         #endregion
 
+        #region "Constructor"
+
+        public frmMatchList()
+        {
+            SubInitProperties("Match List");
+            ClassNameEntry = "UNDI509Class.clsMatch";
+            FunctionNameEntry = "SubSearchByUserIDSelect";
+            ReturnTableNameEntry = "SearchProperty";
+            ReturnColumn = "intMatchNo,intOppNo,varFromCountryNm,intOppFromPostCode,dtOppDepartDate,intOppToPostCode,varStatusDesc,blnNewMessage";
+            txtSearchKey = new CustomizeXTextBox() { Placeholder = "Search", HorizontalOptions = LayoutOptions.FillAndExpand };
+            chkPending = new CustomizeXCheckBox() { DatabaseFieldName = "blnPending" };
+            chkSuccess = new CustomizeXCheckBox() { DatabaseFieldName = "blnSuccess" };
+            chkWaitForAccept = new CustomizeXCheckBox() { DatabaseFieldName = "blnWaitForAccept" };
+            chkReject = new CustomizeXCheckBox() { DatabaseFieldName = "blnReject" };
+            Content = FntGenerateMainPanel();
+            Shown += FrmShareSearch_Shown;
+        }
+
+        #endregion
+
         #region "Sub Form Event"
 
         private void FrmShareSearch_Shown(object sender, ShownEventArgs e)
