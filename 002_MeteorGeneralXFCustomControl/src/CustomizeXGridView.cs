@@ -557,63 +557,37 @@ namespace MeteorGeneralXF.CustomControl
             foreach (View v in SortedChildren)
             {
                 vList.Add(v);
-                SubAddViews(v, vList);
+                ModGenContainer.SubAddViews(v, vList);
             }
             return vList;
         }
-        private static void SubAddViews(Element eParent, List<View> vList)
-        {
-            foreach (Element e in ((IElementController)eParent).LogicalChildren)
-            {
-                if (e is View)
-                {
-                    vList.Add((View)e);
-                }
-                if (!(e is InterFillControl))
-                {
-                    SubAddViews(e, vList);
-                }
-            }
-        }
         public View FntFindNextControl(View ctrl, bool blnVisibleOnly = false)
         {
-            List<View> vList = FntAllViews().Where(m => m is InterFillControl).ToList();
-            for (int i = vList.IndexOf(ctrl) + 1; i > 0 && i < vList.Count; i++)
-            {
-                if (!blnVisibleOnly || (vList[i].IsVisible && !vList[i].FntHaveParentHide()))
-                {
-                    return vList[i];
-                }
-            }
-            return null;
+            return ModGenContainer.FntFindNextControl(FntAllViews(), ctrl, blnVisibleOnly);
         }
         public View FntFindMeteorControl(string varDatabaseFieldName)
         {
-            return FntAllViews().FirstOrDefault(m => m is InterFillControl && ((InterFillControl)m).DatabaseFieldName == varDatabaseFieldName);
+            return ModGenContainer.FntFindMeteorControl(FntAllViews(), varDatabaseFieldName);
         }
         public View FntFindControlByID(string varBaseID)
         {
-            return FntAllViews().FirstOrDefault(m => m is InterBaseControl && ((InterBaseControl)m).BaseID == varBaseID);
+            return ModGenContainer.FntFindControlByID(FntAllViews(), varBaseID);
         }
         public ObservableCollection<View> FntFindControlByClass(string varBaseClass)
         {
-            return new ObservableCollection<View>(FntAllViews().Where(m => m is InterBaseControl && ((InterBaseControl)m).BaseClass != null
-                && ((InterBaseControl)m).BaseClass.Split(' ').Contains(varBaseClass)));
+            return ModGenContainer.FntFindControlByClass(FntAllViews(), varBaseClass);
         }
         public ObservableCollection<View> FntFindControl<T>()
         {
-            return new ObservableCollection<View>(FntAllViews().Where(m => m is T));
+            return ModGenContainer.FntFindControl<T>(FntAllViews());
         }
         public ObservableCollection<View> FntFindFocusableControl()
         {
-            return new ObservableCollection<View>(FntAllViews().Where(m => m is InterFillControl && m is InterBaseControl
-                && ((InterBaseControl)m).TabIndex > 0 && !((InterFillControl)m).TabSkip && m.IsEnabled && m.IsVisible));
+            return ModGenContainer.FntFindFocusableControl(FntAllViews());
         }
         public View FntFindNextFocusableControl(View vwTarget)
         {
-            ObservableCollection<View> vList = FntFindFocusableControl();
-            int i = vList.IndexOf(vwTarget);
-            return i >= 0 && i + 1 < vList.Count ? vList[i + 1] : null;
+            return ModGenContainer.FntFindNextFocusableControl(FntAllViews(), vwTarget);
         }
         #endregion
     }
