@@ -6,6 +6,8 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using AndroidHost;
 using MeteorGeneralXF.CustomControl;
+using MeteorLibraryPL.Interface;
+using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 
 namespace Tests
@@ -84,5 +86,17 @@ namespace Tests
         // An element and all below it (dialogs, web views and grid cells too), and the first of type T that fits.
         public static System.Collections.Generic.IEnumerable<Element> Walk(Element el) => new[] { el }.Concat(((IElementController)el).LogicalChildren.SelectMany(Walk));
         public static T Find<T>(Element el, Func<T, bool> fn) where T : Element => Walk(el).OfType<T>().FirstOrDefault(fn);
+    }
+
+    // Posts one row under a table name, as a listing control does.
+    class Posted : InterListing
+    {
+        public Posted(string table, JObject jRow) { JsonPostDataTableName = table; ItemSourceJSon = new JArray(jRow); }
+        public JArray ItemSourceJSon { get; set; }
+        public string JsonPostDataTableName { get; set; }
+        public void SubUpdateItem(int i, bool b, params View[] v) { }
+        public Layout<View> Header => null;
+        public System.Collections.Generic.List<View> SortedChildren => null;
+        public Task SubScrollToTop(Element e) => Task.CompletedTask;
     }
 }

@@ -1,16 +1,79 @@
-// Stands in for the Android SDK types (Mono.Android) that App.cs and the app head's MainActivity use.
-// Android is not on this host; these play Android's part and no more.
+// Stands in for the Android SDK types (Mono.Android) that App.cs, the app head's MainActivity and the device
+// code use. Android is not on this host; these play Android's part and no more.
 using System;
+using System.IO;
 
 namespace Android.OS
 {
     // Saved instance state; the host launches fresh, so OnCreate gets null.
     public class Bundle { }
+
+    public enum BuildVersionCodes { Q = 29 }
+
+    // The device's build facts.
+    public static class Build
+    {
+        public static string Model => "Linux host";
+
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.Q;
+        }
+    }
 }
 
 namespace Android.Content
 {
-    public class Context { }
+    public class Context
+    {
+        public ContentResolver ContentResolver { get; } = new ContentResolver();
+        public Android.Content.Res.Resources Resources => Android.Content.Res.Resources.System;
+    }
+
+    // Only handed to Settings.Secure.
+    public class ContentResolver { }
+}
+
+namespace Android.Content.Res
+{
+    // One screen: every context's resources are the system's.
+    public class Resources
+    {
+        public static Resources System { get; } = new Resources();
+        public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics { WidthPixels = 1080, HeightPixels = 1920, Density = 3f };
+    }
+}
+
+namespace Android.Provider
+{
+    public class Settings
+    {
+        public class Secure
+        {
+            public const string AndroidId = "android_id";
+            static string strAndroidId;
+
+            // The Android ID: 16 hex digits, made once and kept in HOME (so HOME isolates a run); other names are unset.
+            public static string GetString(Android.Content.ContentResolver resolver, string name)
+            {
+                if (name != AndroidId) return null;
+                lock (typeof(Secure))
+                {
+                    if (strAndroidId == null)
+                    {
+                        string strPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile, Environment.SpecialFolderOption.Create), ".android_id");
+                        strAndroidId = File.Exists(strPath) ? File.ReadAllText(strPath).Trim() : "";
+                        if (strAndroidId.Length == 0)
+                        {
+                            strAndroidId = Guid.NewGuid().ToString("N").Substring(0, 16);
+                            File.WriteAllText(strPath, strAndroidId);
+                        }
+                    }
+                    return strAndroidId;
+                }
+            }
+        }
+    }
 }
 
 namespace Android.Content.PM
@@ -64,6 +127,9 @@ namespace Android.App
             if (AndroidHost.Launcher.Activity == this) AndroidHost.Launcher.Exit();
         }
 
+        // The app's task holds this activity alone, so finishing its affinity is finishing it.
+        public void FinishAffinity() => Finish();
+
         internal void SubLaunch() => OnCreate(null);
     }
 }
@@ -93,6 +159,14 @@ namespace Android.Runtime
 
 namespace Android.Util
 {
+    public class DisplayMetrics
+    {
+        public int WidthPixels { get; set; }
+        public int HeightPixels { get; set; }
+        // Pixels per density-independent unit.
+        public float Density { get; set; }
+    }
+
     // Android's logcat; here standard error.
     public static class Log
     {

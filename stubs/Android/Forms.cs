@@ -1,5 +1,5 @@
 // Stands in for Xamarin.Forms' Android platform: Forms.Init and the platform services it sets (main-thread
-// work and timers on AndroidHost.MainLoop, device facts from AndroidHost.Screen).
+// work and timers on AndroidHost.MainLoop, screen facts from Android's system resources).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,9 +42,11 @@ class HostResourcesProvider : ISystemResourcesProvider
 
 class HostDeviceInfo : DeviceInfo
 {
-    public override Size PixelScreenSize => new Size(Screen.Width, Screen.Height);
-    public override Size ScaledScreenSize => new Size(Screen.Width / Screen.Density, Screen.Height / Screen.Density);
-    public override double ScalingFactor => Screen.Density;
+    static global::Android.Util.DisplayMetrics Metrics => global::Android.Content.Res.Resources.System.DisplayMetrics;
+
+    public override Size PixelScreenSize => new Size(Metrics.WidthPixels, Metrics.HeightPixels);
+    public override Size ScaledScreenSize => new Size(Metrics.WidthPixels / Metrics.Density, Metrics.HeightPixels / Metrics.Density);
+    public override double ScalingFactor => Metrics.Density;
 }
 
 // Animation frames every 16 ms on the main loop while enabled.

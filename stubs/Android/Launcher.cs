@@ -1,8 +1,7 @@
-// Stands in for Android's side of starting and ending an app (the launcher and activity manager), for the
-// screen and device facts Android reports, and for the screen itself: what would be drawn is printed instead.
+// Stands in for Android's side of starting and ending an app (the launcher and activity manager), and for
+// the screen itself: what would be drawn is printed instead.
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace AndroidHost;
 
@@ -33,40 +32,6 @@ public static class Launcher
         Exited = true;
         HostLog.Write("[exit]");
         if (!MainLoop.IsBackground) MainLoop.Quit();
-    }
-}
-
-public static class Screen
-{
-    static string strDeviceID;
-
-    public static int Width => 1080;
-    public static int Height => 1920;
-    // Pixels per density-independent unit.
-    public static double Density => 3.0;
-    public static string Model => "Linux host";
-    public static string OSVersion => "10";
-
-    // Android's device ID: 16 hex digits, made once and kept in HOME (so HOME isolates a run).
-    public static string DeviceID
-    {
-        get
-        {
-            lock (typeof(Screen))
-            {
-                if (strDeviceID == null)
-                {
-                    string strPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".android_id");
-                    strDeviceID = File.Exists(strPath) ? File.ReadAllText(strPath).Trim() : "";
-                    if (strDeviceID.Length == 0)
-                    {
-                        strDeviceID = Guid.NewGuid().ToString("N").Substring(0, 16);
-                        File.WriteAllText(strPath, strDeviceID);
-                    }
-                }
-                return strDeviceID;
-            }
-        }
     }
 }
 

@@ -11,7 +11,7 @@ public static class PushService
 {
     public static void Register(Android.Content.Context context, Action<string> acRegistered)
     {
-        string varToken = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes("gcm:" + Screen.DeviceID))).ToLowerInvariant();
+        string varToken = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes("gcm:" + Android.Provider.Settings.Secure.GetString(context.ContentResolver, Android.Provider.Settings.Secure.AndroidId)))).ToLowerInvariant();
         MainLoop.Post(() => acRegistered(varToken));
     }
 }

@@ -878,17 +878,6 @@ namespace MeteorLibraryPL.Public
              );
         }
 
-        /// <summary>
-        /// The same call under the argument names frmForgotPassword passes.
-        /// </summary>
-        static public Task<ObservableCollection<JArray>> FntGeneralRetrieveData(InterProgressControl ctrlProgress, clsCustomizeCTS c, string varOverrideServiceUrl, EnmRetrieveDataBehaviour enmRDB, ObservableCollection<string> varFillTextValue, ObservableCollection<string> varDatabaseTableName
-            , ObservableCollection<string> varDatabaseFieldName, ObservableCollection<string> varDatabaseSchemaName, ObservableCollection<string> varSubroutine, ObservableCollection<string> varClassName, ObservableCollection<string> varDisplay, ObservableCollection<string> varWhere
-            , ObservableCollection<int> varSortBy, ObservableCollection<string> varReturnFieldName, ObservableCollection<int> varOffset, ObservableCollection<int> varFetch, ObservableCollection<Layout<View>[]> varParent, ObservableCollection<InterListing[]> varJsonDataInRow)
-        {
-            return FntGeneralRetrieveData(ctrlProgress, c, varOverrideServiceUrl, enmRDB, varFillTextValue, varDatabaseTableName, varDatabaseFieldName, varDatabaseSchemaName, varSubroutine, varClassName
-                , varDisplay, varWhere, varSortBy, varReturnFieldName, varOffset, varFetch, varParent, varJsonDataInRow, null, null);
-        }
-
         static public async Task<ObservableCollection<JArray>> FntGeneralRetrieveData(InterProgressControl ctrlProgress, clsCustomizeCTS c, string varOverrideServiceUrl, EnmRetrieveDataBehaviour enmRDB, ObservableCollection<string> varParamsFunctionInputEntryComma, ObservableCollection<string> varParamsReturnTableNameEntry
             , ObservableCollection<string> varParamsReturnColumnsEntryComma, ObservableCollection<string> varParamsAdtnTableEntryComma, ObservableCollection<string> varParamsFunctionNameEntry
             , ObservableCollection<string> varClassPropertyClassNameEntry, ObservableCollection<string> varClassPropertyLoginUserIDEntry, ObservableCollection<string> varClassPropertyLoginUserPasswordEntry

@@ -242,23 +242,23 @@ namespace PROJECT2010XF.Pages
                 #region Retrieve
                 // Stores the result in jData1, which later steps read for the user ID.
                 jData1 = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.Online,
-                varFillTextValue: new ObservableCollection<string> { varEmail },
-                varDatabaseTableName: new ObservableCollection<string> { "InsertUpdate" },
-                varDatabaseFieldName: new ObservableCollection<string> { "intUserID", "charEmail" },
-                varDatabaseSchemaName: new ObservableCollection<string> { null },
-                varSubroutine: new ObservableCollection<string> { "SubForgotMobilePassword" },
-                varClassName: new ObservableCollection<string> { "MeteorGeneral.clsMasUser" },
-                varDisplay: new ObservableCollection<string> { null },
-                varWhere: new ObservableCollection<string> { null },
-                varSortBy: new ObservableCollection<int> { 0 },
-                varReturnFieldName: new ObservableCollection<string> { null },
-                varOffset: new ObservableCollection<int> { 0 },
-                varFetch: new ObservableCollection<int> { 0 },
-                varParent: new ObservableCollection<Layout<View>[]>
+                varParamsFunctionInputEntryComma: new ObservableCollection<string> { varEmail },
+                varParamsReturnTableNameEntry: new ObservableCollection<string> { "InsertUpdate" },
+                varParamsReturnColumnsEntryComma: new ObservableCollection<string> { "intUserID", "charEmail" },
+                varParamsAdtnTableEntryComma: new ObservableCollection<string> { null },
+                varParamsFunctionNameEntry: new ObservableCollection<string> { "SubForgotMobilePassword" },
+                varClassPropertyClassNameEntry: new ObservableCollection<string> { "MeteorGeneral.clsMasUser" },
+                varClassPropertyLoginUserIDEntry: new ObservableCollection<string> { null },
+                varClassPropertyLoginUserPasswordEntry: new ObservableCollection<string> { null },
+                intClassPropertyDocStatusNowEntry: new ObservableCollection<int> { 0 },
+                varClassPropertySearchKeyEntry: new ObservableCollection<string> { null },
+                intClassPropertyCurrentPageNo: new ObservableCollection<int> { 0 },
+                intClassPropertyCountPerPage: new ObservableCollection<int> { 0 },
+                arrControl: new ObservableCollection<Layout<View>[]>
                 {
                     new [] { pnl, pnlParameter },
                 },
-                varJsonDataInRow: new ObservableCollection<InterListing[]> { null });
+                listingControl: new ObservableCollection<InterListing[]> { null });
                 #endregion
 
                 #region Control
@@ -306,23 +306,23 @@ namespace PROJECT2010XF.Pages
                 btnVerify.IsEnabled = false;
                 #region Retrieve
                 await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.Online,
-                varFillTextValue: new ObservableCollection<string> { jData1[0][0]["intUserID"] + "," + varResetPasswordTokenKeyIn },
-                varDatabaseTableName: new ObservableCollection<string> { "InsertUpdate" },
-                varDatabaseFieldName: new ObservableCollection<string> { null },
-                varDatabaseSchemaName: new ObservableCollection<string> { null },
-                varSubroutine: new ObservableCollection<string> { "SubMobileCodeVerification" },
-                varClassName: new ObservableCollection<string> { "MeteorGeneral.clsMasUser" },
-                varDisplay: new ObservableCollection<string> { null },
-                varWhere: new ObservableCollection<string> { null },
-                varSortBy: new ObservableCollection<int> { 0 },
-                varReturnFieldName: new ObservableCollection<string> { null },
-                varOffset: new ObservableCollection<int> { 0 },
-                varFetch: new ObservableCollection<int> { 0 },
-                varParent: new ObservableCollection<Layout<View>[]>
+                varParamsFunctionInputEntryComma: new ObservableCollection<string> { jData1[0][0]["intUserID"] + "," + varResetPasswordTokenKeyIn },
+                varParamsReturnTableNameEntry: new ObservableCollection<string> { "InsertUpdate" },
+                varParamsReturnColumnsEntryComma: new ObservableCollection<string> { null },
+                varParamsAdtnTableEntryComma: new ObservableCollection<string> { null },
+                varParamsFunctionNameEntry: new ObservableCollection<string> { "SubMobileCodeVerification" },
+                varClassPropertyClassNameEntry: new ObservableCollection<string> { "MeteorGeneral.clsMasUser" },
+                varClassPropertyLoginUserIDEntry: new ObservableCollection<string> { null },
+                varClassPropertyLoginUserPasswordEntry: new ObservableCollection<string> { null },
+                intClassPropertyDocStatusNowEntry: new ObservableCollection<int> { 0 },
+                varClassPropertySearchKeyEntry: new ObservableCollection<string> { null },
+                intClassPropertyCurrentPageNo: new ObservableCollection<int> { 0 },
+                intClassPropertyCountPerPage: new ObservableCollection<int> { 0 },
+                arrControl: new ObservableCollection<Layout<View>[]>
                 {
                     new [] { pnl },
                 },
-                varJsonDataInRow: new ObservableCollection<InterListing[]> { null });
+                listingControl: new ObservableCollection<InterListing[]> { null });
                 #endregion
 
                 #region Control
@@ -373,23 +373,23 @@ namespace PROJECT2010XF.Pages
                 btnRetry.IsEnabled = false;
                 #region Retrieve
                 await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.Online,
-                varFillTextValue: new ObservableCollection<string> { varEmail },
-                varDatabaseTableName: new ObservableCollection<string> { "InsertUpdate" },
-                varDatabaseFieldName: new ObservableCollection<string> { "intUserID" },
-                varDatabaseSchemaName: new ObservableCollection<string> { null },
-                varSubroutine: new ObservableCollection<string> { "SubForgotMobilePassword" },
-                varClassName: new ObservableCollection<string> { "MeteorGeneral.clsMasUser" },
-                varDisplay: new ObservableCollection<string> { null },
-                varWhere: new ObservableCollection<string> { null },
-                varSortBy: new ObservableCollection<int> { 0 },
-                varReturnFieldName: new ObservableCollection<string> { null },
-                varOffset: new ObservableCollection<int> { 0 },
-                varFetch: new ObservableCollection<int> { 0 },
-                varParent: new ObservableCollection<Layout<View>[]>
+                varParamsFunctionInputEntryComma: new ObservableCollection<string> { varEmail },
+                varParamsReturnTableNameEntry: new ObservableCollection<string> { "InsertUpdate" },
+                varParamsReturnColumnsEntryComma: new ObservableCollection<string> { "intUserID" },
+                varParamsAdtnTableEntryComma: new ObservableCollection<string> { null },
+                varParamsFunctionNameEntry: new ObservableCollection<string> { "SubForgotMobilePassword" },
+                varClassPropertyClassNameEntry: new ObservableCollection<string> { "MeteorGeneral.clsMasUser" },
+                varClassPropertyLoginUserIDEntry: new ObservableCollection<string> { null },
+                varClassPropertyLoginUserPasswordEntry: new ObservableCollection<string> { null },
+                intClassPropertyDocStatusNowEntry: new ObservableCollection<int> { 0 },
+                varClassPropertySearchKeyEntry: new ObservableCollection<string> { null },
+                intClassPropertyCurrentPageNo: new ObservableCollection<int> { 0 },
+                intClassPropertyCountPerPage: new ObservableCollection<int> { 0 },
+                arrControl: new ObservableCollection<Layout<View>[]>
                 {
                     new [] { pnl },
                 },
-                varJsonDataInRow: new ObservableCollection<InterListing[]> { null });
+                listingControl: new ObservableCollection<InterListing[]> { null });
                 #endregion
 
                 #region Control
@@ -438,23 +438,23 @@ namespace PROJECT2010XF.Pages
 
                 #region Retrieve
                 await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.Online,
-                varFillTextValue: new ObservableCollection<string> { "True" },
-                varDatabaseTableName: new ObservableCollection<string> { "InsertUpdate" },
-                varDatabaseFieldName: new ObservableCollection<string> { null },
-                varDatabaseSchemaName: new ObservableCollection<string> { null },
-                varSubroutine: new ObservableCollection<string> { varFunction },
-                varClassName: new ObservableCollection<string> { varClass },
-                varDisplay: new ObservableCollection<string> { null },
-                varWhere: new ObservableCollection<string> { null },
-                varSortBy: new ObservableCollection<int> { 3 },
-                varReturnFieldName: new ObservableCollection<string> { null },
-                varOffset: new ObservableCollection<int> { 0 },
-                varFetch: new ObservableCollection<int> { 0 },
-                varParent: new ObservableCollection<Layout<View>[]>
+                varParamsFunctionInputEntryComma: new ObservableCollection<string> { "True" },
+                varParamsReturnTableNameEntry: new ObservableCollection<string> { "InsertUpdate" },
+                varParamsReturnColumnsEntryComma: new ObservableCollection<string> { null },
+                varParamsAdtnTableEntryComma: new ObservableCollection<string> { null },
+                varParamsFunctionNameEntry: new ObservableCollection<string> { varFunction },
+                varClassPropertyClassNameEntry: new ObservableCollection<string> { varClass },
+                varClassPropertyLoginUserIDEntry: new ObservableCollection<string> { null },
+                varClassPropertyLoginUserPasswordEntry: new ObservableCollection<string> { null },
+                intClassPropertyDocStatusNowEntry: new ObservableCollection<int> { 3 },
+                varClassPropertySearchKeyEntry: new ObservableCollection<string> { null },
+                intClassPropertyCurrentPageNo: new ObservableCollection<int> { 0 },
+                intClassPropertyCountPerPage: new ObservableCollection<int> { 0 },
+                arrControl: new ObservableCollection<Layout<View>[]>
                 {
                     new [] { pnl },
                 },
-                varJsonDataInRow: new ObservableCollection<InterListing[]> { null });
+                listingControl: new ObservableCollection<InterListing[]> { null });
                 #endregion
 
                 #region Control

@@ -1,5 +1,7 @@
 using System;
 using System.Threading.Tasks;
+using Android.OS;
+using Android.Provider;
 using Xamarin.Forms;
 using MeteorGeneralXF.CustomControl;
 using static MeteorLibraryPL.Public.ModLibVariable;
@@ -14,12 +16,12 @@ namespace PROJECT2010XF.Class.Droid
     {
         public int ScreenHeight()
         {
-            return AndroidHost.Screen.Height;
+            return MainActivity.Current.Resources.DisplayMetrics.HeightPixels;
         }
 
         public int ScreenWidth()
         {
-            return AndroidHost.Screen.Width;
+            return MainActivity.Current.Resources.DisplayMetrics.WidthPixels;
         }
 
         /// <summary>
@@ -39,13 +41,13 @@ namespace PROJECT2010XF.Class.Droid
         {
         }
 
-        public string DeviceID => AndroidHost.Screen.DeviceID;
+        public string DeviceID => Settings.Secure.GetString(MainActivity.Current.ContentResolver, Settings.Secure.AndroidId);
 
-        public string DeviceModel => AndroidHost.Screen.Model;
+        public string DeviceModel => Build.Model;
 
         public void ExitApplication()
         {
-            AndroidHost.Launcher.Exit();
+            MainActivity.Current.FinishAffinity();
         }
 
         public void FocusExtraAction(View v)
@@ -78,7 +80,7 @@ namespace PROJECT2010XF.Class.Droid
 
         public string GetOSVersion()
         {
-            return AndroidHost.Screen.OSVersion;
+            return ((int)Build.VERSION.SdkInt).ToString();
         }
 
         /// <summary>
