@@ -150,6 +150,8 @@ namespace Tests
             // The menu header opens the profile; Save updates the personal info and shows it.
             await Ui(TapHeader);
             var pgProfile = await UntilAsync(() => Current<FrmUserProfile>());
+            await UntilAsync(() => Ctl<CustomizeXButton>(pgProfile, "btnEdit"));
+            await MainLoop.WaitIdleAsync();
             await Ui(() =>
             {
                 Send(Ctl<CustomizeXButton>(pgProfile, "btnEdit"));

@@ -64,7 +64,11 @@ namespace Tests
 
         static Task<string> FntLineAsync(int intFrom, string varText) => UntilAsync(() => HostLog.Lines.Skip(intFrom).FirstOrDefault(l => l.Contains(varText)));
         static async Task SubClickAsync(Page pg, string varText) => await Click(await UntilAsync(() => Find<CustomizeXButton>(pg, b => b.Text == varText && b.IsVisible && b.IsEnabled)));
-        static Task SubSetAsync(Page pg, string varField, object objValue) => Do(() => ((InterFillControl)Find<View>(pg, v => (v as InterFillControl)?.DatabaseFieldName == varField)).FillControlValue = objValue);
+        static async Task SubSetAsync(Page pg, string varField, object objValue)
+        {
+            var ctl = await UntilAsync(() => Find<View>(pg, v => (v as InterFillControl)?.DatabaseFieldName == varField) as InterFillControl);
+            await Do(() => ctl.FillControlValue = objValue);
+        }
 
         // The template's login page as the app's, shown as the app shows it, until it has settled.
         static async Task<TemplateLogin> FntShowLoginAsync(bool blnSkipLicense)
