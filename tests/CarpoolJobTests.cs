@@ -107,6 +107,12 @@ namespace Tests
             await FntSaveInfo(false, 0, intFrom + 1, pg);
             Assert.Equal(intAskNo, await Num(pg, "txtAskNo")); // updated, not saved anew
             Assert.Equal(intStamp + 1, await Num(pg, "txtTimeStamp"));
+            // A saved key above 16 bits is sent as an update too (the server finds no such info).
+            Assert.Equal("[banner] Warning | Info not found.", await Banner(() =>
+            {
+                Find<CustomizeXNumericUpDown>(pg, "txtAskNo").Text = "40000";
+                Send(Find<CustomizeXButton>(pg, "btnSave"));
+            }));
             pg = await Open<frmInfo>("Enter Info");
             Assert.Equal(intAskNo, await Num(pg, "txtAskNo"));
             Assert.Equal(intFrom + 1, await Num(pg, "txtFromPostCode"));
@@ -158,6 +164,12 @@ namespace Tests
 
             await Ui(() => Search(pg, intFrom));
             await Rows(grid, 20);
+            // With no row selected, Accept, Reject and Chat warn and the app goes on.
+            var exLast = MainLoop.LastError;
+            foreach (var btn in grid.MenuButton) await Ui(() => Send(btn));
+            await MainLoop.WaitIdleAsync();
+            Assert.Same(exLast, MainLoop.LastError);
+            Assert.StartsWith("[banner] Warning - btnMoreInfo_Clicked", HostLog.Lines.Last());
 
             // Accept: No leaves the match as it is, Yes agrees to it and the list reloads.
             await Ui(() => { Tap(grid, 0); Send(grid.MenuButton[0]); Answer(pg, "No"); });

@@ -146,9 +146,8 @@ namespace UNDI509XF.Pages
             {
                 // Read before the save button is disabled and before any await, so a save of a new
                 // request and a save of a loaded one are told apart by whether this hidden field
-                // is still 0. Convert.ToInt16 limits it to -32768..32767; a larger value throws
-                // and lands in the catch, and the button is never disabled.
-                int intAskNo = Convert.ToInt16(((CustomizeXNumericUpDown)(((CustomizeXPanel)((CustomizeXScrollView)Content).Content).FntFindControlByID("txtAskNo"))).FillControlValue);
+                // is still 0.
+                int intAskNo = Convert.ToInt32(((CustomizeXNumericUpDown)(((CustomizeXPanel)((CustomizeXScrollView)Content).Content).FntFindControlByID("txtAskNo"))).FillControlValue);
                 btnSave.IsEnabled = false;
                 // The mode is 2 when intAskNo is 0 and 3 otherwise, so the same FntSave call is
                 // used both to create the first request and to update the saved one. The whole

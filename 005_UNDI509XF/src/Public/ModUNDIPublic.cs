@@ -280,21 +280,21 @@ namespace UNDI509XF.Public
                 CustomizeXGridView rptResult = (CustomizeXGridView)ModLibPublic.ParentGridView(btnControl); //***MUST BE
                 int intSelectIndex = 0;
 
-                // A button inside a row cell takes its row from that cell, so pressing it works
-                // without selecting the row first.
-                if (blnDirectClick)
-                {
-                    intSelectIndex = rptResult.FntRetrieveCell(rptResult.PanelCell(btnControl)).Index;
-                }
-                else
-                {
-                    // Throws if nothing is selected, because SelectedLayoutIndex then has no first
-                    // element.
-                    intSelectIndex = rptResult.SelectedLayoutIndex[0];
-                }
-
                 try
                 {
+                    // A button inside a row cell takes its row from that cell, so pressing it works
+                    // without selecting the row first.
+                    if (blnDirectClick)
+                    {
+                        intSelectIndex = rptResult.FntRetrieveCell(rptResult.PanelCell(btnControl)).Index;
+                    }
+                    else
+                    {
+                        // Throws if nothing is selected, because SelectedLayoutIndex then has no first
+                        // element; the catch below shows it.
+                        intSelectIndex = rptResult.SelectedLayoutIndex[0];
+                    }
+
                     // The update runs only after the user answers Yes; acAfterAddAlert runs only
                     // when the update succeeds, so a failed call leaves the list untouched.
                     pg.SubShowDialog("Confirm?", "Are you agree the carpool match?", "Yes", "No", async () =>
@@ -343,17 +343,17 @@ namespace UNDI509XF.Public
                 CustomizeXGridView rptResult = (CustomizeXGridView)ModLibPublic.ParentGridView(btnControl); //***MUST BE
                 int intSelectIndex = 0;
 
-                if (blnDirectClick)
-                {
-                    intSelectIndex = rptResult.FntRetrieveCell(rptResult.PanelCell(btnControl)).Index;
-                }
-                else
-                {
-                    intSelectIndex = rptResult.SelectedLayoutIndex[0];
-                }
-
                 try
                 {
+                    if (blnDirectClick)
+                    {
+                        intSelectIndex = rptResult.FntRetrieveCell(rptResult.PanelCell(btnControl)).Index;
+                    }
+                    else
+                    {
+                        intSelectIndex = rptResult.SelectedLayoutIndex[0];
+                    }
+
                     pg.SubShowDialog("Confirm?", "Are you want to reject the carpool match?", "Yes", "No", async () =>
                     {
                         try
@@ -397,17 +397,17 @@ namespace UNDI509XF.Public
                 CustomizeXGridView rptResult = (CustomizeXGridView)ModLibPublic.ParentGridView(btnControl); //***MUST BE
                 int intSelectIndex = 0;
 
-                if (blnDirectClick)
-                {
-                    intSelectIndex = rptResult.FntRetrieveCell(rptResult.PanelCell(btnControl)).Index;
-                }
-                else
-                {
-                    intSelectIndex = rptResult.SelectedLayoutIndex[0];
-                }
-
                 try
                 {
+                    if (blnDirectClick)
+                    {
+                        intSelectIndex = rptResult.FntRetrieveCell(rptResult.PanelCell(btnControl)).Index;
+                    }
+                    else
+                    {
+                        intSelectIndex = rptResult.SelectedLayoutIndex[0];
+                    }
+
                     await SubAddChat((int)rptResult.ItemSourceJSon[intSelectIndex]["intMatchNo"],
                         pg, () => { acAfterAddAlert?.Invoke(); });
                 }
