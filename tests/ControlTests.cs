@@ -141,6 +141,56 @@ namespace Tests
             Assert.Equal(clrExpected, msg.BackgroundColor);
         }
 
+        [Fact]
+        public void PageTakesAScrollViewAroundOneViewAsContent()
+        {
+            var sv = new CustomizeXScrollView { Content = new CustomizeXLabel() };
+            var pg = OnLoop(() => new CustomizeXContentPage { Content = sv });
+            Assert.Same(sv, pg.Content);
+        }
+
+        // A page back on screen after its token was cancelled hands its Appeared handlers a live one.
+        [Fact]
+        public void AppearedHandlersGetALiveTokenAfterTheOldOneWasCancelled()
+        {
+            var blnCancelled = OnLoop(() =>
+            {
+                var pg = new CustomizeXContentPage { Content = new CustomizeXPanel() };
+                bool? bln = null;
+                pg.Appeared += (s, e) => bln = pg.CancelToken.IsCancellationRequested;
+                pg.OnDispose();
+                ((IPageController)pg).SendAppearing();
+                return bln;
+            });
+            Assert.False(blnCancelled);
+        }
+
+        [Fact]
+        public async Task DateTimePickerFilledWithANullDateKeepsItsValue()
+        {
+            var dtp = new CustomizeXDateTimePicker { DatabaseFieldName = "dtWhen", FillControlValue = new DateTime(2024, 3, 5, 14, 7, 9) };
+            var filled = new TaskCompletionSource<bool>();
+            OnLoop(() => { ModLibPublic.SubFillControl(JObject.Parse("{'dtWhen':null}"), null, () => filled.SetResult(true), new CustomizeXPanel { Children = { dtp } }); return 0; });
+            await filled.Task.WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.Equal("2024-03-05T14:07:09", dtp.FillControlValue);
+        }
+
+        // Dropping the push subscription while no user is signed in leaves nothing unhandled on the loop.
+        [Fact]
+        public void DeletingThePushSubscriptionWithNoUserDoesNotCrash()
+        {
+            var exBefore = OnLoop(() => MainLoop.LastError);
+            OnLoop(() =>
+            {
+                var jUser = UserInfo;
+                UserInfo = null;
+                ModGenPub.SubDeleteGCMSubscription(new CustomizeXContentPage());
+                UserInfo = jUser;
+                return 0;
+            });
+            Assert.Same(exBefore, OnLoop(() => MainLoop.LastError));
+        }
+
         [Theory]
         [InlineData("Yes", "true")]
         [InlineData("No", "false")]

@@ -99,6 +99,11 @@ namespace Tests
                 Assert.Equal(varSelected, string.Join(",", grid.SelectedLayoutIndex));
                 Assert.Equal(varItem, (string)(JToken)grid.SelectedItem("varStatusDesc"));
                 Assert.Equal(grid.SelectedLayoutIndex.OrderBy(i => i), lstCell.Where(c => c.Layout.BackgroundColor != c.OriginalColor).Select(c => c.Index));
+                // A selected cell moved down takes its tick along, 3 below the cell's top.
+                var lblTick = grid.Children.OfType<CustomizeXLabel>().SingleOrDefault();
+                var ly = lblTick == null ? null : lstCell[grid.SelectedLayoutIndex[0]].Layout;
+                ly?.Layout(new Rectangle(ly.X, ly.Y + 40, 100, 30));
+                Assert.Equal(ly?.Y + 3, lblTick == null ? null : AbsoluteLayout.GetLayoutBounds(lblTick).Y);
                 // A button's row (direct click) and the menu buttons' grid, as the match list's actions find them.
                 var btn = ((CustomizeXPanel)lstCell[1].View).Children[1];
                 Assert.Equal(1, grid.FntRetrieveCell(grid.PanelCell(btn)).Index);

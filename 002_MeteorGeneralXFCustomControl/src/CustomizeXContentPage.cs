@@ -186,7 +186,7 @@ namespace MeteorGeneralXF.CustomControl
                 // v is worked out but never read afterwards; only value goes into the layout.
                 var v = value as Layout<View>;
                 if (value is Layout<View>) { v = value as Layout<View>; }
-                else if (value is CustomizeXScrollView) { v = (Layout<View>)((CustomizeXScrollView)value).Content; }
+                else if (value is CustomizeXScrollView) { v = ((CustomizeXScrollView)value).Content as Layout<View>; }
 
                 vValue = value;
                 // Every set adds the view, the loading bar and the banner to rlContent again, so
@@ -315,10 +315,10 @@ namespace MeteorGeneralXF.CustomControl
             // running.
             if (!CancelToken.IsRunning) { LoadingControl.IsVisible = false; }
             base.OnAppearing();
-            OnAppeared();
-            // Done after the Appeared handlers, so a token cancelled on leaving is replaced before
+            // Done before the Appeared handlers, so a token cancelled on leaving is replaced before
             // new work starts.
             SubReCreateCancelToken();
+            OnAppeared();
             ModLibPublic.SubStartListenShownEvent(this);
         }
         protected override void OnDisappearing()

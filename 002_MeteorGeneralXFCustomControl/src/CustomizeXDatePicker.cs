@@ -13,6 +13,7 @@ namespace MeteorGeneralXF.CustomControl
     public class CustomizeXDatePicker : Xamarin.Forms.DatePicker
     {
         private DateTime dtOldScreen;
+        private bool blnIsSettingDate;
 
         private event EventHandler<Xamarin.Forms.DateChangedEventArgs> EventDateChanged;
         private event EventHandler EventFocusPopUp;
@@ -28,7 +29,9 @@ namespace MeteorGeneralXF.CustomControl
             set
             {
                 var d = base.Date;
+                blnIsSettingDate = true;
                 base.Date = value;
+                blnIsSettingDate = false;
                 if (EventDateChanged != null)
                 {
                     EventDateChanged(this, new Xamarin.Forms.DateChangedEventArgs(d, value));
@@ -60,9 +63,9 @@ namespace MeteorGeneralXF.CustomControl
         }
         private void CustomizeXDatePicker_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // Setting Date in code also raises this, so handlers may get DateChanged twice for one
-            // code set.
-            if (e.PropertyName == DateProperty.PropertyName)
+            // Setting Date in code also raises this; the setter raises DateChanged itself, so it is
+            // raised here only when the picker changes Date.
+            if (e.PropertyName == DateProperty.PropertyName && !blnIsSettingDate)
             {
                 if (EventDateChanged != null)
                 {

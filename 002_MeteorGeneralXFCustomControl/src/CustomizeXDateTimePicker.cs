@@ -85,8 +85,9 @@ namespace MeteorGeneralXF.CustomControl
             get { return DateTime.ToString("s"); }
             set
             {
-                // A null value is ignored, so the shown date and time stay as they were.
-                if (value != null)
+                // A null value or a JSON null is ignored, so the shown date and time stay as they
+                // were.
+                if (value != null && !(value is JToken && ((JToken)value).Type == JTokenType.Null))
                 {
                     if (value is JToken)
                     {

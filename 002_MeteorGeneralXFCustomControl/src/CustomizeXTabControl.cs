@@ -423,7 +423,7 @@ namespace MeteorGeneralXF.CustomControl
             }
 
             //avoid scroll to when page appear, but only allow scrolling to when tap button, and the tapped button will always visible
-            if (svTabHeader.TabIndex != -1)
+            if (intPrevTabIndex != -1)
             {
                 await svTabHeader.ScrollToAsync((CustomizeXButton)pnlTabBodyList[intTabIndex].TabHeaderButton, ScrollToPosition.Center, false);
             }

@@ -72,7 +72,7 @@ namespace MeteorGeneralXF.CustomControl
             // keeps the same 3-unit offset used when it was added.
             if (e.PropertyName == "Y")
             {
-                if (lblCheck.IsVisible && (lblCheck.Parent != null) && lblCheck.X != Layout.X)
+                if (lblCheck.IsVisible && (lblCheck.Parent != null) && lblCheck.Y != Layout.Y + 3)
                 {
                     AbsoluteLayout.SetLayoutBounds(lblCheck, new Rectangle(Layout.X, Layout.Y + 3, lblCheck.Width, lblCheck.Height));
                 }
@@ -130,7 +130,7 @@ namespace MeteorGeneralXF.CustomControl
         }
         public void SubRaiseCheck()
         {
-            if (this.dgvParent != null && this.dgvParent.SelectedHighlight)
+            if (this.dgvParent != null && this.dgvParent.SelectedCheck)
             {
                 // The tick is raised only when it is attached and sits below the cell in child
                 // order. That keeps it visible after the cell has been raised or re-added.

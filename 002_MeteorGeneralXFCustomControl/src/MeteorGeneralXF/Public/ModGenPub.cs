@@ -196,7 +196,7 @@ namespace MeteorGeneralXF.Public
 
         public static async void SubDeleteGCMSubscription(CustomizeXContentPage pgThis)
         {
-            int intUserID = (int)ModLibVariable.UserInfo[0]["intUserID"];
+            int intUserID = ModLibVariable.UserID;
             string varTokenNo = ModGenVariable.CurrentGCMDeviceToken;
             if (varTokenNo != null && varTokenNo != "" && intUserID > 0)
             {
