@@ -166,13 +166,15 @@ namespace Tests
         }
 
         [Fact]
-        public async Task DateTimePickerFilledWithANullDateKeepsItsValue()
+        public async Task ControlsFilledWithANullFieldKeepTheirValue()
         {
             var dtp = new CustomizeXDateTimePicker { DatabaseFieldName = "dtWhen", FillControlValue = new DateTime(2024, 3, 5, 14, 7, 9) };
+            var chk = new CustomizeXCheckBox { DatabaseFieldName = "blnIsDriver", IsToggled = true };
             var filled = new TaskCompletionSource<bool>();
-            OnLoop(() => { ModLibPublic.SubFillControl(JObject.Parse("{'dtWhen':null}"), null, () => filled.SetResult(true), new CustomizeXPanel { Children = { dtp } }); return 0; });
+            OnLoop(() => { ModLibPublic.SubFillControl(JObject.Parse("{'dtWhen':null,'blnIsDriver':null}"), null, () => filled.SetResult(true), new CustomizeXPanel { Children = { dtp, chk } }); return 0; });
             await filled.Task.WaitAsync(TimeSpan.FromSeconds(10));
             Assert.Equal("2024-03-05T14:07:09", dtp.FillControlValue);
+            Assert.True(chk.IsToggled);
         }
 
         // Dropping the push subscription while no user is signed in leaves nothing unhandled on the loop.

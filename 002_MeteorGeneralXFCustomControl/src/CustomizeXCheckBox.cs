@@ -3,6 +3,7 @@ using System.ComponentModel;
 using MeteorGeneralXF.Public;
 using MeteorLibraryPL.Interface;
 using MeteorLibraryPL.Public;
+using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 
 namespace MeteorGeneralXF.CustomControl
@@ -66,7 +67,7 @@ namespace MeteorGeneralXF.CustomControl
             }
             set
             {
-                if (value != null)
+                if (value != null && !(value is JToken && ((JToken)value).Type == JTokenType.Null))
                 {
                     IsToggled = Convert.ToBoolean(value);
                 }
