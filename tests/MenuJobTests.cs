@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Threading.Tasks;
 using AndroidHost;
 using MeteorGeneralXF.CustomControl;
@@ -83,8 +85,8 @@ namespace Tests
             ((TapGestureRecognizer)lbl.GestureRecognizers[0]).SendTapped(lbl);
         }
 
-        // Email & Password tab of the profile: a new password sends the app back to the login page.
-        static async Task ChangePassword(string varNew)
+        // Email & Password tab of the profile: the current password is typed (not prefilled); a new one sends the app back to the login page.
+        static async Task ChangePassword(string varCurrent, string varNew)
         {
             await Ui(TapHeader);
             var pg = await UntilAsync(() => Current<FrmUserProfile>());
@@ -93,6 +95,8 @@ namespace Tests
             await Ui(() =>
             {
                 Send(Btn((CustomizeXPanel)pnl.FntFindControlByID("pnlCurrEmail"), "Edit"));
+                Assert.Equal("", ((CustomizeXTextBox)pnl.FntFindControlByID("txtCurrPassword")).Text);
+                ((CustomizeXTextBox)pnl.FntFindControlByID("txtCurrPassword")).Text = varCurrent;
                 ((CustomizeXTextBox)pnl.FntFindControlByID("txtNewPassword")).Text = varNew;
                 ((CustomizeXTextBox)pnl.FntFindControlByID("txtRepeatPassword")).Text = varNew;
                 Send(Btn((CustomizeXPanel)pnl.FntFindControlByID("pnlNewEmail"), "Save"));
@@ -173,15 +177,40 @@ namespace Tests
             await LogOut();
             Assert.Empty(Rows("Login"));
             await LogIn(Admin, "admin509");
+            Assert.DoesNotContain("admin509", Rows("Login").Single());
             var pgDemo = await Open<frmDemo>("Demo");
             Assert.Equal("Jane Doe", await MainLoop.InvokeAsync(() => Label(pgDemo, "varFullNm")));
 
-            await ChangePassword("admin509new");
+            await ChangePassword("admin509", "admin509new");
             Assert.Empty(Rows("Login"));
             await LogIn(Admin, "admin509new");
-            await ChangePassword("admin509");
+            await ChangePassword("admin509new", "admin509");
             await LogIn();
             Assert.Null(await MainLoop.InvokeAsync(() => Menu().FntFindMenu("Demo")));
+        }
+
+        [Fact]
+        public async Task Job5_PickingTheOpenMenuItemAgainOpensItAfreshAndClosesTheMenu()
+        {
+            var pgAbout = await Open<frmAboutUs>("About");
+            var pgRoot = (MasterDetailPage)Application.Current.MainPage;
+            await Ui(() => { pgRoot.IsPresented = true; Menu().Menu.SelectedItem = Menu().FntFindMenu("About"); });
+            await UntilAsync(() => Current<frmAboutUs>() is frmAboutUs p && p != pgAbout ? p : null);
+            Assert.False(await MainLoop.InvokeAsync(() => pgRoot.IsPresented));
+        }
+
+        [Fact]
+        public async Task Job5_ProfileBuiltWhileTheServerIsUnreachableWarnsAndDoesNotCrash()
+        {
+            var errOld = MainLoop.LastError;
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + FreePort(), true);
+            try
+            {
+                var pg = await MainLoop.InvokeAsync(() => new FrmUserProfile());
+                await UntilAsync(() => MainLoop.LastError != errOld || ((VisualElement)pg.MessageControl).IsVisible ? "" : null);
+                Assert.Same(errOld, MainLoop.LastError);
+            }
+            finally { UseService(); }
         }
 
         [Fact]

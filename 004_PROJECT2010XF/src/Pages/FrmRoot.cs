@@ -167,6 +167,9 @@ namespace PROJECT2010XF.Pages
                         BarBackgroundColor = ModGenVariable.MeteorColor.Primary,
                         BarTextColor = ModGenVariable.MeteorColor.PrimaryText,
                     };
+
+                    // Cleared so picking the same item again opens it afresh.
+                    frmMenu.Menu.SelectedItem = null;
                 }
             }
 

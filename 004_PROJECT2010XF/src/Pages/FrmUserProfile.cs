@@ -416,23 +416,29 @@ namespace PROJECT2010XF.Pages
         #region SubCreateStateCountry
         private async void SubCreateStateCountry(CustomizeXComboBox cmbStateNm, CustomizeXComboBox cmbCountryNm, CustomizeXPanel pnl)
         {
+            try
+            {
+                // Because this method is async void, no caller sees an exception from these
+                // fetches; a failure is shown as a warning and the page stays open.
+                var jData1 = await Public.ModLibPublic.FntRetrieveComboBoxSource(Public.ModLibVariable.ServiceUrl, this, this.CancelToken, false,
+                    "Adm_StateTbl");
 
-            // Because this method is async void, an exception from these fetches is not caught by
-            // any caller.
-            var jData1 = await Public.ModLibPublic.FntRetrieveComboBoxSource(Public.ModLibVariable.ServiceUrl, this, this.CancelToken, false,
-                "Adm_StateTbl");
+                var jData = await Public.ModLibPublic.FntRetrieveComboBoxSource(Public.ModLibVariable.ServiceUrl, this, this.CancelToken, false,
+                    "Adm_CountryTbl");
 
-            var jData = await Public.ModLibPublic.FntRetrieveComboBoxSource(Public.ModLibVariable.ServiceUrl, this, this.CancelToken, false,
-                "Adm_CountryTbl");
-
-            // The state list comes from the first fetch and the country list from the second. The
-            // fetches run one after the other.
-            cmbStateNm.ItemSourceJSon = jData1[0];
-            cmbCountryNm.ItemSourceJSon = jData[0];
-            // Filling happens only after both item sources are set, so the saved state and country
-            // IDs have entries to match. Filling before this would leave the combos without a
-            // selection.
-            ModLibPublic.SubFillControl((Newtonsoft.Json.Linq.JObject)Public.ModLibVariable.UserInfo[0], null, null, pnl);
+                // The state list comes from the first fetch and the country list from the second. The
+                // fetches run one after the other.
+                cmbStateNm.ItemSourceJSon = jData1[0];
+                cmbCountryNm.ItemSourceJSon = jData[0];
+                // Filling happens only after both item sources are set, so the saved state and country
+                // IDs have entries to match. Filling before this would leave the combos without a
+                // selection.
+                ModLibPublic.SubFillControl((Newtonsoft.Json.Linq.JObject)Public.ModLibVariable.UserInfo[0], null, null, pnl);
+            }
+            catch (Exception es)
+            {
+                this.MessageControl.SubSetMessage("Warning", es.Message, Public.ModLibVariable.EnmMessageType.Warning, true);
+            }
         }
 
         #endregion

@@ -149,11 +149,12 @@ namespace PROJECT2010XF.Pages
 
 				//Email 
 				CustomizeXTextBox txtEmail = ModGenPub.FntBuildFormTextBox("Email Address", "varEmail", ModLibVariable.charUserID, FontAwesome.FAEnvelope, "txtEmail", false);
-				// The read-only fields and the three edit fields are all prefilled with the stored
-				// password; the edit fields are masked below.
+				// The read-only field and the two new-password fields are prefilled with the stored
+				// password; the current password is left empty for the user to type. The edit fields
+				// are masked below.
 				CustomizeXTextBox txtPassword = ModGenPub.FntBuildFormTextBox("Password", "varPassword", ModLibVariable.charPassword, FontAwesome.FAKey, "txtPassword", false);
 
-				CustomizeXTextBox txtCurrPassword = ModGenPub.FntBuildFormTextBox("Current Password", "varCurrPassword", ModLibVariable.charPassword, FontAwesome.FAKey, "txtCurrPassword", true);
+				CustomizeXTextBox txtCurrPassword = ModGenPub.FntBuildFormTextBox("Current Password", "varCurrPassword", String.Empty, FontAwesome.FAKey, "txtCurrPassword", true);
 				CustomizeXTextBox txtNewPassword = ModGenPub.FntBuildFormTextBox("New Password", "varNewPassword", ModLibVariable.charPassword, FontAwesome.FAKey, "txtNewPassword", true);
 				CustomizeXTextBox txtRepeatPassword = ModGenPub.FntBuildFormTextBox("Re-Enter New Password", "varRepeatPassword", ModLibVariable.charPassword, FontAwesome.FAKey, "txtRepeatPassword", true);
 
