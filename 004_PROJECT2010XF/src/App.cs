@@ -46,12 +46,13 @@ namespace PROJECT2010XF
                     new NavigationPage(ModProjectVariable.frmLoginLoad);
             }
 
-            // Subscribes on every construction of App, so a second App instance adds a second
-            // handler and each error is logged twice.
+            // The handler is static and removed before it is added, so a new App instance (the
+            // activity recreated) keeps one handler and holds no old App.
+            Android.Runtime.AndroidEnvironment.UnhandledExceptionRaiser -= AndroidEnvironment_UnhandledExceptionRaiser;
             Android.Runtime.AndroidEnvironment.UnhandledExceptionRaiser += AndroidEnvironment_UnhandledExceptionRaiser;
         }
 
-        void AndroidEnvironment_UnhandledExceptionRaiser(object sender, Android.Runtime.RaiseThrowableEventArgs e)
+        static void AndroidEnvironment_UnhandledExceptionRaiser(object sender, Android.Runtime.RaiseThrowableEventArgs e)
         {
             // Logs stack trace, source and message as three separate error lines under one tag.
             Android.Util.Log.Error("TAKE A LOOK", e.Exception.StackTrace);

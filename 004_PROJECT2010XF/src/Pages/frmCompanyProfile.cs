@@ -145,10 +145,17 @@ namespace PROJECT2010XF.Pages
 
             private void LblOfficeEmail_Clicked(object sender, MeteorLibraryPL.Public.ClickedEventArgs e)
             {
-                string strText = (sender as CustomizeXLabel).Text;
-                // The e-mail address is appended as-is, so the mail app opens with the subject
-                // "Question".
-                Device.OpenUri(new Uri("mailto:" + strText + "?subject=Question"));
+                try
+                {
+                    string strText = (sender as CustomizeXLabel).Text;
+                    // The e-mail address is appended as-is, so the mail app opens with the subject
+                    // "Question".
+                    Device.OpenUri(new Uri("mailto:" + strText + "?subject=Question"));
+                }
+                catch (Exception ex)
+                {
+                    ModLibPublic.ParentContentPage(this).MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Danger);
+                }
             }
         }
 

@@ -61,7 +61,7 @@ namespace PROJECT2010XF.Pages
                     ModGenPub.FntBuildFormGroup("Address", new List<View>(){
                         ModGenPub.FntBuildFormTextBox("Address Line 1","charAddr1","Some Address information",FontAwesome.FAHome,"",true),
                         ModGenPub.FntBuildFormTextBox("Address Line 2","charAddr2",null,FontAwesome.FAHome,"",true),
-                        ModGenPub.FntBuildFormTextBox("Address Line 3","charAddr2",null,FontAwesome.FAHome,"",true)
+                        ModGenPub.FntBuildFormTextBox("Address Line 3","charAddr3",null,FontAwesome.FAHome,"",true)
                     },"","",""),
                     ModGenPub.FntBuildGroupRowPanel(FontAwesome.FA500px,"Date of Birth",varDateOfBirthPanel,"","FontAwesome",120),
                     ModGenPub.FntBuildGroupRowPanel(FontAwesome.FA500px,"Checkbox",ModGenPub.FntBuildStandardControlField<CustomizeXCheckBox>(null,"blnIsDefault",null,"chkIsDefault"),"","FontAwesome",120),

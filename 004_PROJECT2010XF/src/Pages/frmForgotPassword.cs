@@ -86,7 +86,7 @@ namespace PROJECT2010XF.Pages
 
             // The six boxes are read in order by SubCodeGenerate, so their BaseIDs must stay
             // txtCode1 through txtCode6.
-            var txtCode1 = new CustomizeXTextBox { BaseID = "txtCode1", FontSize = 24, Keyboard = Keyboard.Numeric, HorizontalTextAlignment = TextAlignment.Center, WidthRequest = 30, MaxLength = 2 };
+            var txtCode1 = new CustomizeXTextBox { BaseID = "txtCode1", FontSize = 24, Keyboard = Keyboard.Numeric, HorizontalTextAlignment = TextAlignment.Center, WidthRequest = 30, MaxLength = 1 };
             var txtCode2 = new CustomizeXTextBox { BaseID = "txtCode2", FontSize = 24, Keyboard = Keyboard.Numeric, HorizontalTextAlignment = TextAlignment.Center, WidthRequest = 30, MaxLength = 1 };
             var txtCode3 = new CustomizeXTextBox { BaseID = "txtCode3", FontSize = 24, Keyboard = Keyboard.Numeric, HorizontalTextAlignment = TextAlignment.Center, WidthRequest = 30, MaxLength = 1 };
             var txtCode4 = new CustomizeXTextBox { BaseID = "txtCode4", FontSize = 24, Keyboard = Keyboard.Numeric, HorizontalTextAlignment = TextAlignment.Center, WidthRequest = 30, MaxLength = 1 };
@@ -404,6 +404,7 @@ namespace PROJECT2010XF.Pages
             catch (Exception exc)
             {
                 MessageControl.SubSetMessage("Warning", exc.Message, ModLibVariable.EnmMessageType.Danger, true);
+                btnRetry.IsEnabled = true;
             }
         }
 
