@@ -715,7 +715,8 @@ namespace PROJECT2010XF.Pages
                 foreach (var control in results)
                 {
                     var controlFill = control as InterFillControl;
-                    // The password is not kept on the device: the user types it again, or the login page's start fills it (the device account).
+                    // The password is not kept on the device: the user types it again, or the login
+                    // page's start fills it (the device account).
                     if (controlFill.DatabaseFieldName != "" & controlFill.DatabaseFieldName != null & controlFill.FillControlValue != null & control != txtPassword)
                     {
                         subJObject.Add(controlFill.DatabaseFieldName, controlFill.FillControlValue.ToString());

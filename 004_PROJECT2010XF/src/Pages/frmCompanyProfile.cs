@@ -138,9 +138,14 @@ namespace PROJECT2010XF.Pages
 
             private void LblOfficePhone_Clicked(object sender, MeteorLibraryPL.Public.ClickedEventArgs e)
             {
-                // Without try/catch here, a value that does not form a valid Uri throws out of the
-                // handler.
-                Device.OpenUri(new Uri("tel:" + (sender as CustomizeXLabel).Text));
+                try
+                {
+                    Device.OpenUri(new Uri("tel:" + (sender as CustomizeXLabel).Text));
+                }
+                catch (Exception ex)
+                {
+                    ModLibPublic.ParentContentPage(this).MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Danger);
+                }
             }
 
             private void LblOfficeEmail_Clicked(object sender, MeteorLibraryPL.Public.ClickedEventArgs e)
