@@ -8,7 +8,9 @@ using System.Text;
 using System.Threading.Tasks;
 using AndroidHost;
 using MeteorGeneralXF.Public;
+using MeteorLibraryPL.Class;
 using MeteorLibraryPL.Public;
+using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xunit;
 
@@ -17,8 +19,8 @@ namespace Tests
     // Library calls that no page makes, as a caller makes them in the running app.
     public class LibraryCallTests
     {
-        // Serves an HTML page on 127.0.0.1 to one request, as a web site would.
-        static string FntServe(string varHtml)
+        // Serves an HTML page on 127.0.0.1 to one request, as a web site would; the body comes in two writes, split at intSplitAt bytes.
+        static string FntServe(string varHtml, int intSplitAt = -1)
         {
             var lsn = new TcpListener(IPAddress.Loopback, 0);
             lsn.Start();
@@ -31,7 +33,12 @@ namespace Tests
                 while (!string.IsNullOrEmpty(await rdr.ReadLineAsync())) { }
                 byte[] arrBody = Encoding.UTF8.GetBytes(varHtml);
                 byte[] arrHead = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/html; charset=utf-8\r\nContent-Length: " + arrBody.Length + "\r\nConnection: close\r\n\r\n");
-                await stm.WriteAsync(arrHead.Concat(arrBody).ToArray());
+                int intCut = arrHead.Length + (intSplitAt < 0 ? arrBody.Length : intSplitAt);
+                await stm.WriteAsync(arrHead.Concat(arrBody).ToArray().AsMemory(0, intCut));
+                await Task.Delay(200);
+                await stm.WriteAsync(arrBody.AsMemory(intCut - arrHead.Length));
+                tcp.Client.Shutdown(SocketShutdown.Send);
+                await rdr.ReadToEndAsync();
             });
             return "http://127.0.0.1:" + ((IPEndPoint)lsn.LocalEndpoint).Port + "/rates.html";
         }
@@ -44,6 +51,18 @@ namespace Tests
             var doc = await ModGenPub.FntGetWebPage(varUrl);
             var cells = ModGenPub.FntSelectTagsOnWebPage(doc, "td.rate");
             Assert.Equal(new[] { "4.10", "3.25" }, ModGenPub.FntGetTagValueOnWebPage(cells).ToArray());
+        }
+
+        // A character whose bytes come in two reads is read whole.
+        [Fact]
+        public async Task RetrieveDataReadsACharacterSplitAcrossReads()
+        {
+            await AppSession.StartAsync();
+            string varBody = JsonConvert.SerializeObject("{'Result':{'Tbl':[{'varNm':'Caf\u00e9 \u20ac5'}]}}");
+            string varUrl = FntServe(varBody, Encoding.UTF8.GetByteCount(varBody.Substring(0, varBody.IndexOf('\u20ac'))) + 1);
+            var oc = await ModLibPublic.FntGeneralRetrieveData(null, new clsCustomizeCTS(), varUrl, ModLibVariable.EnmRetrieveDataBehaviour.Online, new() { "" }, new() { "Tbl" }
+                , new() { "" }, new() { null }, new() { "F" }, new() { "C" }, new() { null }, new() { null }, new() { 0 }, new() { null }, new() { 0 }, new() { 0 });
+            Assert.Equal("Caf\u00e9 \u20ac5", (string)oc[0][0]["varNm"]);
         }
 
         [Fact]

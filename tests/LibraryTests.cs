@@ -2,11 +2,15 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
+using AndroidHost;
 using MeteorLibraryPL.Class;
 using MeteorLibraryPL.CustomObject;
 using MeteorLibraryPL.Public;
@@ -63,6 +67,74 @@ namespace Tests
             {
                 listener.Stop();
             }
+        }
+
+        // As the app runs it, on the main loop: each reconnect keeps its new connection and sends its payload again; one heartbeat loop stays.
+        [Fact]
+        public async Task SocketReconnectSendsPayloadAgainAndOneHeartbeatIn30Seconds()
+        {
+            using var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var sck = new CustomizeXSocket("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, 64);
+            MainLoop.EnsureStarted();
+            var sw = Stopwatch.StartNew();
+            await MainLoop.InvokeAsync(() => sck.SubConnectAndStartListen("{}"));
+            var peer = await listener.AcceptTcpClientAsync().WaitAsync(Wait);
+            for (int i = 0; i < 20; i++)
+            {
+                await MainLoop.InvokeAsync(() => sck.SubConnectAndStartListen("{}"));
+                peer.Dispose();
+                peer = await listener.AcceptTcpClientAsync().WaitAsync(Wait);
+                await Task.Delay(50);
+                Assert.True(await MainLoop.InvokeAsync(() => sck.IsConnected));
+            }
+            var sb = new StringBuilder();
+            var buf = new byte[64];
+            using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(32) - sw.Elapsed);
+            try { for (int n; (n = await peer.GetStream().ReadAsync(buf, cts.Token)) > 0;) sb.Append(Encoding.UTF8.GetString(buf, 0, n)); }
+            catch (OperationCanceledException) { }
+            peer.Dispose();
+            Assert.Equal("json:{}heartbeat", sb.ToString());
+            await MainLoop.InvokeAsync(() => sck.SubDisconnect());
+        }
+
+        // The peer drops once connected, before the payload is written (the loop is held, and the name lookup keeps the connect
+        // from ending at once): the failed send leaves the client disconnected, no crash on the loop.
+        [Fact]
+        public async Task SocketPeerDroppingBeforeTheFirstSendLeavesItDisconnected()
+        {
+            MainLoop.EnsureStarted();
+            var exBefore = MainLoop.LastError;
+            using var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var sck = new CustomizeXSocket("localhost", ((IPEndPoint)listener.LocalEndpoint).Port, 64);
+            var tskConnect = await MainLoop.InvokeAsync<Task>(() =>
+            {
+                var tsk = sck.SubConnectAndStartListen("{}");
+                using var peer = listener.AcceptTcpClient();
+                var tc = (TcpClient)sck.FntRetrievePrivateField(typeof(Sockets.Plugin.TcpSocketClient), "_backingTcpClient");
+                Assert.True(SpinWait.SpinUntil(() => tc.Connected, Wait));
+                peer.LingerState = new LingerOption(true, 0);
+                peer.Close();
+                Thread.Sleep(200);
+                return tsk;
+            });
+            await tskConnect.WaitAsync(Wait);
+            await MainLoop.WaitIdleAsync();
+            Assert.Same(exBefore, MainLoop.LastError);
+            Assert.False(sck.IsConnected);
+        }
+
+        // A day-first device: before 03:00 the date is today's, after it tomorrow's.
+        [Theory]
+        [InlineData(1, 0)]
+        [InlineData(10, 1)]
+        public void IndianDatetimeOnDayFirstCulture(int intHour, int intDays)
+        {
+            var ciOld = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+            try { Assert.Equal(DateTime.Today.AddDays(intDays).ToString("MM/dd/yyyy"), ModLibPublic.FntIndianDatetime("", DateTime.Today.AddHours(intHour).ToString(), true)); }
+            finally { CultureInfo.CurrentCulture = ciOld; }
         }
 
         [Fact]

@@ -2,7 +2,10 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using MeteorGeneralXF.CustomControl;
 using MeteorLibraryPL.Class;
+using MeteorLibraryPL.Public;
 using Newtonsoft.Json.Linq;
 using PROJECT2010XF.Class.Droid;
 using Xamarin.Forms;
@@ -42,6 +45,25 @@ namespace Tests
             Assert.Equal(new[] { 1, 2, 4 }, Nos(db.SubProcessData(EnmQueryType.SELECT, strType, null)));
             db.SubProcessData(EnmQueryType.DELETE, strType, null);
             Assert.Empty(db.SubProcessData(EnmQueryType.SELECT, strType, null));
+        }
+
+        // An offline retrieve filters each entry by the fields of its own container, the second entry's too.
+        [Fact]
+        public async Task OfflineRetrieveFiltersTheSecondEntry()
+        {
+            Forms.Init(null, null);
+            string strClass = "C" + Guid.NewGuid().ToString("N");
+            foreach (var strGrp in new[] { "x", "y" })
+                SQLiteDatabase.SubProcessData(EnmQueryType.INSERT, "OfflineData", new JObject { ["varOfflineNm"] = strClass + ".F", ["charGrp"] = strGrp, ["intRecordCount"] = 0 }.ToString());
+            var pnl = new CustomizeXPanel { JsonPostDataTableName = "Tbl", Children = { new CustomizeXTextBox { OffLineDatabaseFieldName = "charGrp", FillControlValue = "y" } } };
+            try
+            {
+                var oc = await ModLibPublic.FntGeneralRetrieveData(null, new clsCustomizeCTS(), "", EnmRetrieveDataBehaviour.Offline, new() { "", "" }, new() { "Tbl", "Tbl" }
+                    , new() { "", "" }, new() { null, null }, new() { "E", "F" }, new() { strClass, strClass }, new() { null, null }, new() { null, null }, new() { 0, 0 }
+                    , new() { null, null }, new() { 0, 0 }, new() { 0, 0 }, new() { new Layout<View>[0], new Layout<View>[] { pnl } });
+                Assert.Equal(new[] { "y" }, oc[1].Select(j => (string)j["charGrp"]).ToArray());
+            }
+            finally { ModLibPublic.SubDeleteOfflineData(strClass, "F"); }
         }
 
         // Without the OrStart/OrEnd brackets the OR would reach rows of the other group and other types.

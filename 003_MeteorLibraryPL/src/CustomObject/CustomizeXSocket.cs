@@ -44,11 +44,13 @@ namespace MeteorLibraryPL.CustomObject
         #region Private region
 
         /// <summary>
-        /// Last payload sent. Setting the same text again is skipped, so a reconnect with an
-        /// identical payload sends nothing.
+        /// Last payload sent. Setting the same text again is skipped; each connect clears it first,
+        /// so a reconnect with an identical payload sends it again.
         /// </summary>
         private string varOGData = "";
         private bool blnIsConnected = false;
+        private bool blnIsHeartbeatRunning = false;
+        private int intConnectNo = 0;
         private clsCustomizeCTS ctsReceive;
 
         #region Events member region
@@ -99,7 +101,7 @@ namespace MeteorLibraryPL.CustomObject
                 return blnIsConnected && IsTcpClientConnected;
             }
             // Every assignment raises ConnectionStatusChanged, even when the value does not
-            // change. Each true assignment starts another heartbeat loop.
+            // change. A true assignment starts the heartbeat loop unless one is still running.
             set
             {
                 blnIsConnected = value;
@@ -126,8 +128,9 @@ namespace MeteorLibraryPL.CustomObject
         {
             try
             {
-                if (IsConnected)
+                if (IsConnected && !blnIsHeartbeatRunning)
                 {
+                    blnIsHeartbeatRunning = true;
                     while (IsConnected)
                     {
                         // Waits 30000 ms and then sends one heartbeat. Because the result of
@@ -135,6 +138,7 @@ namespace MeteorLibraryPL.CustomObject
                         // finish.
                         await Task.Delay(30000).ContinueWith<Task>(bw);
                     }
+                    blnIsHeartbeatRunning = false;
                 }
             }
             catch (Exception)
@@ -164,10 +168,18 @@ namespace MeteorLibraryPL.CustomObject
 
         private async void SubSendOutGoingData()
         {
-            // The "json:" prefix is added to every outgoing payload.
-            var buffer = Encoding.UTF8.GetBytes("json:" + OutGoingData);
-            await WriteStream.WriteAsync(buffer, 0, buffer.Length);
-            await WriteStream.FlushAsync();
+            try
+            {
+                // The "json:" prefix is added to every outgoing payload.
+                var buffer = Encoding.UTF8.GetBytes("json:" + OutGoingData);
+                await WriteStream.WriteAsync(buffer, 0, buffer.Length);
+                await WriteStream.FlushAsync();
+            }
+            catch (Exception)
+            {
+                // A failed send leaves the client marked disconnected, as a failed connect does.
+                IsConnected = false;
+            }
         }
 
         /// <summary>
@@ -184,9 +196,11 @@ namespace MeteorLibraryPL.CustomObject
                     await SubDisconnect();
                 }
 
+                intConnectNo++;
                 await this.ConnectAsync(Server, Port);
 
                 // Must follow ConnectAsync, because the setter writes to WriteStream at once.
+                this.varOGData = "";
                 OutGoingData = varOGData;
 
                 // Set before listening starts, because the receive loop delivers data only while
@@ -261,9 +275,14 @@ namespace MeteorLibraryPL.CustomObject
         /// </summary>
         private async void SubAcceptNextMessage()
         {
+            // A loop left from a connection that a reconnect replaced leaves the new one alone.
+            var intThisConnectNo = intConnectNo;
             try
             {
                 var varData = "";
+                // Keeps the bytes of a character split across reads until the next read.
+                var dcdUTF8 = Encoding.UTF8.GetDecoder();
+                var arrChar = new char[Encoding.UTF8.GetMaxCharCount(BufferSize)];
 
                 while (true)
                 {
@@ -280,7 +299,7 @@ namespace MeteorLibraryPL.CustomObject
                         // read that completed normally.
                         if (ctsReceive.IsRunning)
                         {
-                            if (IsConnected)
+                            if (IsConnected && intThisConnectNo == intConnectNo)
                             {
                                 Close();
                             }
@@ -290,6 +309,7 @@ namespace MeteorLibraryPL.CustomObject
                     ctsReceive.IsRunning = true;
 
                     var intRead = await ReadStream.ReadAsync(buffer, 0, BufferSize, ctsReceive.Token);
+                    if (intThisConnectNo != intConnectNo) return;
 
                     ctsReceive.IsRunning = false;
 
@@ -299,10 +319,8 @@ namespace MeteorLibraryPL.CustomObject
 
                     if (intRead > 0)
                     {
-                        // Decodes the whole buffer rather than only intRead bytes, then removes
-                        // the NUL padding. A multi-byte character split across reads can decode
-                        // wrongly.
-                        varData = varData + Encoding.UTF8.GetString(buffer, 0, BufferSize).Replace('\0'.ToString(), "");
+                        // Decodes the intRead bytes, then removes any NUL characters.
+                        varData = varData + new string(arrChar, 0, dcdUTF8.GetChars(buffer, 0, intRead, arrChar, 0)).Replace('\0'.ToString(), "");
                         // Keeps reading until the accumulated text ends in character 3.
                         if(varData.IndexOf((char)03, varData.Length - 1) + 1 == varData.Length)
                         {
@@ -328,6 +346,7 @@ namespace MeteorLibraryPL.CustomObject
             }
             catch (Exception)
             {
+                if (intThisConnectNo != intConnectNo) return;
                 try
                 {
                     if (IsConnected)

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -24,6 +25,7 @@ namespace MeteorLibraryPL.Public
     {
         static bool blnIsSelectNextControlInvokeLock = false;
         static ManualResetEvent evt = new ManualResetEvent(false);
+        static Random rndRandomString = new Random();
         static public void SubFocusFirstControl(InterPage p, InterContainerControl ctrlContainer)
         {
             List<View> vAllView = new List<View>();
@@ -213,9 +215,8 @@ namespace MeteorLibraryPL.Public
                         }
                     }
 
+                    blnIsSelectNextControlInvokeLock = false;
                 }
-
-                blnIsSelectNextControlInvokeLock = false;
             }
             catch (Exception)
             {
@@ -618,7 +619,8 @@ namespace MeteorLibraryPL.Public
                     }
                 }
 
-                SubResizePictureBoxByUrlInner(picList, picList.UriImageOriginialSize);
+                if (picList.UriImageOriginialSize != new Size(0, 0))
+                    SubResizePictureBoxByUrlInner(picList, picList.UriImageOriginialSize);
             }
             catch (TaskCanceledException)
             {
@@ -825,7 +827,7 @@ namespace MeteorLibraryPL.Public
         {
             evt.Reset();
             evt.WaitOne(1);
-            Random random = new Random();
+            Random random = rndRandomString;
             return new string(Enumerable.Repeat("ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789", length)
               .Select(s => s[random.Next(s.Length)]).ToArray());
         }
@@ -928,6 +930,8 @@ namespace MeteorLibraryPL.Public
                         using (var stream = await response.Content.ReadAsStreamAsync())
                         {
                             var byteBuff = new byte[200 * 1024];
+                            var dcdUTF8 = UTF8Encoding.UTF8.GetDecoder();
+                            var arrChar = new char[UTF8Encoding.UTF8.GetMaxCharCount(byteBuff.Length)];
                             var isMoreToRead = true;
                             var intTotalRead = 0;
 
@@ -945,7 +949,7 @@ namespace MeteorLibraryPL.Public
                                     byteBuff.ToList().CopyTo(0, data, 0, read);
                                     intTotalRead = intTotalRead + read;
 
-                                    varJSonData = varJSonData + UTF8Encoding.UTF8.GetString(data, 0, data.Length);
+                                    varJSonData = varJSonData + new string(arrChar, 0, dcdUTF8.GetChars(data, 0, data.Length, arrChar, 0));
 
                                     if (ctrlProgress != null)
                                     {
@@ -1087,7 +1091,7 @@ namespace MeteorLibraryPL.Public
 
                 foreach (var item in FntOffLineFilterData(i, arrControl[i]))
                 {
-                    if ((string)item[0, 0] == varParamsReturnTableNameEntry[i])
+                    if ((string)item[0, 0] == varParamsReturnTableNameEntry[i] + (i > 0 ? i.ToString() : ""))
                     {
                         varColNms.Add((string)item[1, 0]);
                         string varDataType = item[2, 0].GetType().FullName;
@@ -1524,7 +1528,7 @@ namespace MeteorLibraryPL.Public
 
             if (blndoubleAt0300)
             {
-                if (Convert.ToDateTime(strDateTime) < Convert.ToDateTime(DateTime.Now.ToString("MM/dd/yyyy") + " 03:00:00"))
+                if (Convert.ToDateTime(strDateTime) < Convert.ToDateTime(DateTime.Now.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + " 03:00:00", CultureInfo.InvariantCulture))
                 {
                     strAns = Convert.ToDateTime(strDateTime).ToString("MM/dd/yyyy");
                 }
@@ -1535,7 +1539,7 @@ namespace MeteorLibraryPL.Public
             }
             else
             {
-                if (Convert.ToDateTime(strDateTime) < Convert.ToDateTime(DateTime.Now.ToString("MM/dd/yyyy") + " 06:00:00"))
+                if (Convert.ToDateTime(strDateTime) < Convert.ToDateTime(DateTime.Now.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + " 06:00:00", CultureInfo.InvariantCulture))
                 {
                     strAns = Convert.ToDateTime(strDateTime).ToString("MM/dd/yyyy");
                 }
