@@ -196,12 +196,12 @@ namespace MeteorLibraryPL.Public
                                         {
                                             ((InterFillControl)vAll[i]).Focus();
                                             if (vAll[i].ParentGridView() != null)
-                                                await vAll[i].ParentGridView().SubScrollToTop(vAll[i] as View);
+                                                await vAll[i].ParentGridView().SubScrollToTop(vAll[i]);
                                         }
                                         else
                                         {
                                             if (vAll[i].ParentGridView() != null)
-                                                await vAll[i].ParentGridView().SubScrollToTop(vAll[i] as View);
+                                                await vAll[i].ParentGridView().SubScrollToTop(vAll[i]);
 
                                             ((InterFillControl)vAll[i]).Focus();
                                         }
@@ -356,7 +356,7 @@ namespace MeteorLibraryPL.Public
                         }
                         else if (ctrl is InterContainerControl)
                         {
-                            SubUpdateJson(JObjPass, (View)ctrl);
+                            SubUpdateJson(JObjPass, ctrl);
                         }
                     }
                 }
@@ -912,7 +912,7 @@ namespace MeteorLibraryPL.Public
                     c.IsRunning = true;
 
                     var request = new HttpRequestMessage();
-                    request.Content = new StringContent(((object)jobjFilter).ToString(), Encoding.UTF8, "application/json");
+                    request.Content = new StringContent(jobjFilter.ToString(), Encoding.UTF8, "application/json");
                     request.RequestUri = new Uri(varOverrideServiceUrl == "" || varOverrideServiceUrl == null ? ModLibVariable.ServiceUrl : varOverrideServiceUrl);
                     request.Method = HttpMethod.Post;
                     client.Timeout = new TimeSpan(0, 0, 30);
@@ -1031,11 +1031,11 @@ namespace MeteorLibraryPL.Public
                         varDelQry += " OR (" + trDelRes.Key + ")";
                         vDelValue.AddRange(trDelRes.Value);
 
-                        JObject jObjVar = (JObject)((JToken)(jObj as JObject)).DeepClone();
+                        JObject jObjVar = (JObject)(jObj as JObject).DeepClone();
                         jObjVar.Add("varOfflineNm", varOfflineNm);
                         jObjVar["intRecordCount"] = 0;
 
-                        var trQueryRes = SQLiteDatabase.FntGenerateQuery(EnmQueryType.INSERT, "OfflineData", ((object)jObjVar).ToString(), null, null, null, 0, 0, true);
+                        var trQueryRes = SQLiteDatabase.FntGenerateQuery(EnmQueryType.INSERT, "OfflineData", jObjVar.ToString(), null, null, null, 0, 0, true);
 
                         varInsQry += trQueryRes.Key + ",";
                         vInsValue.AddRange(trQueryRes.Value);
@@ -1234,7 +1234,7 @@ namespace MeteorLibraryPL.Public
                         }
                         else if (ctrl is InterContainerControl)
                         {
-                            SubRetrieveFillableControl(ref vList, (View)ctrl);
+                            SubRetrieveFillableControl(ref vList, ctrl);
                         }
                     }
                 }
@@ -1257,7 +1257,7 @@ namespace MeteorLibraryPL.Public
                         }
                         else if (ctrl is InterContainerControl)
                         {
-                            SubRetrieveAllInterFillControl(ref vList, (View)ctrl);
+                            SubRetrieveAllInterFillControl(ref vList, ctrl);
                         }
                     }
                 }
