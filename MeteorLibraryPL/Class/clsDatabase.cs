@@ -56,8 +56,7 @@ namespace MeteorLibraryPL.Class
             lock (locker)
             {
                 var kvQuery = FntGenerateQuery(enmQueryTypePass, charType, varJSonData, varFieldNms, varValues, enmCondition, intCurrentPage, intCountPerPage);
-                var lstResult = database.Query<clsGeneralDBModel>(kvQuery.Key, kvQuery.Value.ToArray());
-                return lstResult;
+                return database.Query<clsGeneralDBModel>(kvQuery.Key, kvQuery.Value.ToArray());
             }
         }
 

@@ -827,9 +827,8 @@ namespace MeteorLibraryPL.Public
         {
             evt.Reset();
             evt.WaitOne(1);
-            Random random = rndRandomString;
             return new string(Enumerable.Repeat("ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789", length)
-              .Select(s => s[random.Next(s.Length)]).ToArray());
+              .Select(s => s[rndRandomString.Next(s.Length)]).ToArray());
         }
 
         static public JObject FntBuildJson(string varRootName, DictionaryEntry[][] deData)
