@@ -136,7 +136,7 @@ namespace MeteorLibraryPL.CustomObject
                         // Waits 30000 ms and then sends one heartbeat. Because the result of
                         // ContinueWith is not awaited, the loop does not wait for the write to
                         // finish.
-                        await Task.Delay(30000).ContinueWith<Task>(bw);
+                        await Task.Delay(30000).ContinueWith<Task>(SubSendHeartbeat);
                     }
                     blnIsHeartbeatRunning = false;
                 }
@@ -363,7 +363,7 @@ namespace MeteorLibraryPL.CustomObject
         /// <summary>
         /// Sends the plain text "heartbeat" with no "json:" prefix and no end marker.
         /// </summary>
-        private async Task bw(Task T)
+        private async Task SubSendHeartbeat(Task tDelay)
         {
             if (IsConnected)
             {
