@@ -1108,23 +1108,23 @@ namespace MeteorLibraryPL.Public
                 }
 
 
-                var ts = SQLiteDatabase.SubProcessData(EnmQueryType.SELECT, "OfflineData", null
+                var lstResult = SQLiteDatabase.SubProcessData(EnmQueryType.SELECT, "OfflineData", null
                     , varColNms, varColValues, enmCondition, intPageNo, intCountPerPage);
 
-                var intTotalRecordAvailable = SQLiteDatabase.SubProcessData(EnmQueryType.COUNT, "OfflineData", null
+                var varTotalRecordAvailable = SQLiteDatabase.SubProcessData(EnmQueryType.COUNT, "OfflineData", null
                     , varColNms, varColValues, enmCondition, 0, 0)[0].varJsonData;
 
                 JArray jArrayResult = new JArray();
 
-                foreach (var item in ts)
+                foreach (var item in lstResult)
                 {
                     jArrayResult.Add(JObject.Parse(item.varJsonData));
                 }
 
-                if (ts.Count > 0)
+                if (lstResult.Count > 0)
                 {
                     var dVar = jArrayResult[0]["intRecordCount"] as JValue;
-                    dVar.Value = intTotalRecordAvailable;
+                    dVar.Value = varTotalRecordAvailable;
                 }
 
                 ocOffLineData.Add(jArrayResult);
