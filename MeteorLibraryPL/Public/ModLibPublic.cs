@@ -853,12 +853,12 @@ namespace MeteorLibraryPL.Public
             return jObj;
         }
 
-        static public Task<ObservableCollection<JArray>> FntRetrieveComboBoxSource(string varServiceUrl, InterProgressControl ctrlProgress, clsCustomizeCTS c
+        static public Task<ObservableCollection<JArray>> FntRetrieveComboBoxSource(string varServiceUrl, InterProgressControl ctrlProgress, clsCustomizeCTS ctsCancel
             , bool blnIsCache , string varDataSourceTable, string varDataSourceFilter = "" , string varDataSourceAddtionalFields = ""
             , string varDataSourceExtraRow = "", string varDataSourceDisplayMember = "", string varDataSourceValueMember = ""
             )
         {
-            return FntGeneralRetrieveData(ctrlProgress,c,varServiceUrl
+            return FntGeneralRetrieveData(ctrlProgress,ctsCancel,varServiceUrl
                 ,EnmRetrieveDataBehaviour.Online
              , new ObservableCollection<string>() { blnIsCache.ToString() + "," + varDataSourceTable + ",1 = 1"
                         + (varDataSourceFilter == "" ? varDataSourceFilter : " AND " + varDataSourceFilter)
@@ -879,7 +879,7 @@ namespace MeteorLibraryPL.Public
              );
         }
 
-        static public async Task<ObservableCollection<JArray>> FntGeneralRetrieveData(InterProgressControl ctrlProgress, clsCustomizeCTS c, string varOverrideServiceUrl, EnmRetrieveDataBehaviour enmRDB, ObservableCollection<string> varParamsFunctionInputEntryComma, ObservableCollection<string> varParamsReturnTableNameEntry
+        static public async Task<ObservableCollection<JArray>> FntGeneralRetrieveData(InterProgressControl ctrlProgress, clsCustomizeCTS ctsCancel, string varOverrideServiceUrl, EnmRetrieveDataBehaviour enmRDB, ObservableCollection<string> varParamsFunctionInputEntryComma, ObservableCollection<string> varParamsReturnTableNameEntry
             , ObservableCollection<string> varParamsReturnColumnsEntryComma, ObservableCollection<string> varParamsAdtnTableEntryComma, ObservableCollection<string> varParamsFunctionNameEntry
             , ObservableCollection<string> varClassPropertyClassNameEntry, ObservableCollection<string> varClassPropertyLoginUserIDEntry, ObservableCollection<string> varClassPropertyLoginUserPasswordEntry
             , ObservableCollection<int> intClassPropertyDocStatusNowEntry, ObservableCollection<string> varClassPropertySearchKeyEntry, ObservableCollection<int> intClassPropertyCurrentPageNo
@@ -908,7 +908,7 @@ namespace MeteorLibraryPL.Public
 
                 using (var client = new HttpClient())
                 {
-                    c.IsRunning = true;
+                    ctsCancel.IsRunning = true;
 
                     var request = new HttpRequestMessage();
                     request.Content = new StringContent(jobjFilter.ToString(), Encoding.UTF8, "application/json");
@@ -921,7 +921,7 @@ namespace MeteorLibraryPL.Public
                         ctrlProgress.SubRaiseProgressChanged(new clsProgressState("Connecting to server"), 0);
                     }
 
-                    var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, c.Token);
+                    var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, ctsCancel.Token);
                     if (response.IsSuccessStatusCode)
                     {
                         var total = response.Content.Headers.ContentLength.HasValue ? response.Content.Headers.ContentLength.Value : -1L;
@@ -936,7 +936,7 @@ namespace MeteorLibraryPL.Public
 
                             do
                             {
-                                c.Token.ThrowIfCancellationRequested();
+                                ctsCancel.Token.ThrowIfCancellationRequested();
                                 var read = await stream.ReadAsync(byteBuff, 0, byteBuff.Length);
                                 if (read == 0)
                                 {
@@ -990,7 +990,7 @@ namespace MeteorLibraryPL.Public
                     ctrlProgress.SubRaiseProgressChanged(new clsProgressState("Done", false), 100);
                 }
 
-                c.IsRunning = false;
+                ctsCancel.IsRunning = false;
             }
         }
 
