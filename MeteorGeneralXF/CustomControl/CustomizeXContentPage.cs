@@ -211,7 +211,7 @@ namespace MeteorGeneralXF.CustomControl
         public CustomizeXContentPage()
         {
             Dispose += CustomizeXContentPage_Dispose;
-            ProgressChanged += CustomizeXLabel_ProgressChanged;
+            ProgressChanged += CustomizeXContentPage_ProgressChanged;
             LayoutChanged += CustomizeXContentPage_LayoutChanged;
             PropertyChanged += CustomizeXContentPage_PropertyChanged;
             Appearing += CustomizeXContentPage_Appearing;
@@ -259,7 +259,7 @@ namespace MeteorGeneralXF.CustomControl
         private void CustomizeXContentPage_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
         }
-        private void CustomizeXLabel_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void CustomizeXContentPage_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             try
             {
