@@ -28,13 +28,13 @@ namespace MeteorGeneralXF.CustomControl
             // The event fires on every set, even when the new value equals the old one.
             set
             {
-                var d = base.Date;
+                var dtOld = base.Date;
                 blnIsSettingDate = true;
                 base.Date = value;
                 blnIsSettingDate = false;
                 if (EventDateChanged != null)
                 {
-                    EventDateChanged(this, new Xamarin.Forms.DateChangedEventArgs(d, value));
+                    EventDateChanged(this, new Xamarin.Forms.DateChangedEventArgs(dtOld, value));
                 }
             }
         }
