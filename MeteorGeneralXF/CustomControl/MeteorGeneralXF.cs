@@ -613,7 +613,7 @@ namespace MeteorGeneralXF.CustomControl
                 varBindFormat = value;
             }
         }
-        [DefaultValue((Int32)0)]
+        [DefaultValue(0)]
         public Int32 FillControlSeat
         {
             get

@@ -521,35 +521,35 @@ namespace MeteorGeneralXF.Public
 
                     case ModLibVariable.EnmThemeOption.DefaultButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.DefaultText;
-                                ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.Default;
+                                xBtn.BackgroundColor = ModGenVariable.MeteorColor.Default;
                         break;
                     case ModLibVariable.EnmThemeOption.PrimaryButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.PrimaryText;
-                                ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.Primary;
+                                xBtn.BackgroundColor = ModGenVariable.MeteorColor.Primary;
                         break;
                     case ModLibVariable.EnmThemeOption.PrimaryInvertButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.Primary;
-                                ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.PrimaryText;
+                                xBtn.BackgroundColor = ModGenVariable.MeteorColor.PrimaryText;
                         break;
                     case ModLibVariable.EnmThemeOption.WarningButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.WarningText;
-                                ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.Warning;
+                                xBtn.BackgroundColor = ModGenVariable.MeteorColor.Warning;
                         break;
                     case ModLibVariable.EnmThemeOption.InfoButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.InfoText;
-                                ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.Info;
+                                xBtn.BackgroundColor = ModGenVariable.MeteorColor.Info;
                         break;
                     case ModLibVariable.EnmThemeOption.SuccessButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.SuccessText;
-                                ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.Success;
+                                xBtn.BackgroundColor = ModGenVariable.MeteorColor.Success;
                         break;
                     case ModLibVariable.EnmThemeOption.DangerButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.DangerText;
-                                ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.Danger;
+                                xBtn.BackgroundColor = ModGenVariable.MeteorColor.Danger;
                         break;
                     case ModLibVariable.EnmThemeOption.DisabledButton:
                         xBtn.TextColor = ModGenVariable.MeteorColor.DisabledText;
-                                ((View)xBtn).BackgroundColor = ModGenVariable.MeteorColor.Disabled;
+                                xBtn.BackgroundColor = ModGenVariable.MeteorColor.Disabled;
                                 break;
 
                     // The font-size options write through the button reference, so they take
