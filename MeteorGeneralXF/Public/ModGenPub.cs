@@ -1139,10 +1139,10 @@ namespace MeteorGeneralXF.Public
 				// call built from the caller's table, function and class. Position 1 describes the
 				// access-right key lookup. Every collection must keep the same length and order,
 				// or an entry gets paired with the wrong call.
-				ObservableCollection<string> varParamsReturnInfoCommaExtra = new ObservableCollection<string> { "true", null },
-                    varParamsFunctionInputEntryCommaExtra1= new ObservableCollection<string> { varTableNameEntry, "SearchProperty" },
-					varParamsReturnTableNameEntryExtra1 = new ObservableCollection<string> { null, "blnHaveAR,varKeys" },
-                    varParamsReturnColumnEntryCommaExtra1 = new ObservableCollection<string>() {  null, null },
+				ObservableCollection<string> varParamsFunctionInputEntryCommaExtra1 = new ObservableCollection<string> { "true", null },
+                    varParamsReturnTableNameEntryExtra1= new ObservableCollection<string> { varTableNameEntry, "SearchProperty" },
+					varParamsReturnColumnsEntryCommaExtra1 = new ObservableCollection<string> { null, "blnHaveAR,varKeys" },
+                    varParamsAdtnTableEntryCommaExtra1 = new ObservableCollection<string>() {  null, null },
                     varParamsFunctionNameEntryExtra1 = new ObservableCollection<string> { varFunctionName, "SubAllAccessRightKeySelect" },
                     varClassPropertyClassNameEntryExtra1 = new ObservableCollection<string> { varClassName, "MeteorLibrary.clsObjectMaster"},
                     varClassPropertyLoginUserIDEntryExtra1 = new ObservableCollection<string> { null, charUserID },
@@ -1153,14 +1153,14 @@ namespace MeteorGeneralXF.Public
                     intClassPropertyCountPerPageExtra1 = new ObservableCollection<int> { 0, 0 };
                 //Depends on whether is with listing or not
                 ObservableCollection<Layout<View>[]> arrControlEntryExtra = new ObservableCollection<Layout<View>[]>() { new Layout<View>[] { pnlUserInfo }, null };
-                ObservableCollection<InterListing[]> intvarOthrRelateListing1ListingEntryExtra = new ObservableCollection<InterListing[]>() { null, null };
+                ObservableCollection<InterListing[]> listingControlEntryExtra = new ObservableCollection<InterListing[]>() { null, null };
 				//Add Extra Args
 				if (varParamsFunctionInputEntryCommaExtra != null)
 				{
-                    ModLibPublic.AddRange(varParamsReturnInfoCommaExtra, varParamsFunctionInputEntryCommaExtra);
-					ModLibPublic.AddRange(varParamsFunctionInputEntryCommaExtra1, varParamsReturnTableNameEntryExtra);
-					ModLibPublic.AddRange(varParamsReturnTableNameEntryExtra1, varParamsReturnColumnsEntryCommaExtra);
-					ModLibPublic.AddRange(varParamsReturnColumnEntryCommaExtra1, varParamsAdtnTableEntryCommaExtra);
+                    ModLibPublic.AddRange(varParamsFunctionInputEntryCommaExtra1, varParamsFunctionInputEntryCommaExtra);
+					ModLibPublic.AddRange(varParamsReturnTableNameEntryExtra1, varParamsReturnTableNameEntryExtra);
+					ModLibPublic.AddRange(varParamsReturnColumnsEntryCommaExtra1, varParamsReturnColumnsEntryCommaExtra);
+					ModLibPublic.AddRange(varParamsAdtnTableEntryCommaExtra1, varParamsAdtnTableEntryCommaExtra);
 					ModLibPublic.AddRange(varParamsFunctionNameEntryExtra1, varParamsFunctionNameEntryExtra);
                     ModLibPublic.AddRange(varClassPropertyClassNameEntryExtra1, varClassPropertyClassNameEntryExtra);
 					ModLibPublic.AddRange(varClassPropertyLoginUserIDEntryExtra1, varClassPropertyLoginUserIDEntryExtra);
@@ -1170,20 +1170,19 @@ namespace MeteorGeneralXF.Public
                     ModLibPublic.AddRange(intClassPropertyCurrentPageNoExtra1, intClassPropertyCurrentPageNoExtra);
                     ModLibPublic.AddRange(intClassPropertyCountPerPageExtra1, intClassPropertyCountPerPageExtra);
                     ModLibPublic.AddRange(arrControlEntryExtra, arrControlExtra);
-                    ModLibPublic.AddRange(intvarOthrRelateListing1ListingEntryExtra, listingControlExtra);
+                    ModLibPublic.AddRange(listingControlEntryExtra, listingControlExtra);
                 }
                 varData = await ModLibPublic.FntGeneralRetrieveData(cpg, cpg.CancelToken, "", 0, 
-                    varParamsReturnInfoCommaExtra,	varParamsFunctionInputEntryCommaExtra1, varParamsReturnTableNameEntryExtra1, varParamsReturnColumnEntryCommaExtra1,
+                    varParamsFunctionInputEntryCommaExtra1,	varParamsReturnTableNameEntryExtra1, varParamsReturnColumnsEntryCommaExtra1, varParamsAdtnTableEntryCommaExtra1,
                     varParamsFunctionNameEntryExtra1, varClassPropertyClassNameEntryExtra1, varClassPropertyLoginUserIDEntryExtra1, varClassPropertyLoginUserPasswordEntryExtra1, 
                     intClassPropertyDocStatusNowEntryExtra1, varClassPropertySearchKeyEntryExtra1, 
-                    intClassPropertyCurrentPageNoExtra1, intClassPropertyCountPerPageExtra1, arrControlEntryExtra, intvarOthrRelateListing1ListingEntryExtra, null, null);
+                    intClassPropertyCurrentPageNoExtra1, intClassPropertyCountPerPageExtra1, arrControlEntryExtra, listingControlEntryExtra, null, null);
                 // UserInfo and UserAccessRight are taken by position 0 and 1, matching the order
                 // of the two built-in calls above. Appended extra calls come after them and do not
                 // move these two.
                 ModLibVariable.UserInfo = varData[0];
                 ModLibVariable.UserAccessRight = varData[1];
-                var dataReturn = varData;
-                return dataReturn;
+                return varData;
             }
             catch (Exception)
             {
