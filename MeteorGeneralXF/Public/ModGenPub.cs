@@ -158,10 +158,10 @@ namespace MeteorGeneralXF.Public
                             // posting the InsertUpdate panels built above. The table names in
                             // these lists must match the JsonPostDataTableName values of the
                             // panels.
-                            var varParamsReturnInfoCommaExtra = new ObservableCollection<string>() { null };
-                            var varParamsFunctionInputEntryCommaExtra = new ObservableCollection<string>() { "InsertUpdate" };
-                            var varParamsReturnTableNameEntryExtra = new ObservableCollection<string>() { null };
-                            var varParamsReturnColumnEntryCommaExtra = new ObservableCollection<string>() { "InsertUpdate_Notification" };
+                            var varParamsFunctionInputEntryCommaExtra = new ObservableCollection<string>() { null };
+                            var varParamsReturnTableNameEntryExtra = new ObservableCollection<string>() { "InsertUpdate" };
+                            var varParamsReturnColumnsEntryCommaExtra = new ObservableCollection<string>() { null };
+                            var varParamsAdtnTableEntryCommaExtra = new ObservableCollection<string>() { "InsertUpdate_Notification" };
                             var varParamsFunctionNameEntryExtra = new ObservableCollection<string>() { "Notification.FntSave" };
                             var varClassPropertyClassNameEntryExtra = new ObservableCollection<string>() { "MeteorGeneral.clsMasUser" };
                             var varClassPropertyLoginUserIDEntryExtra = new ObservableCollection<string>() { ModLibVariable.charUserID };
@@ -173,8 +173,8 @@ namespace MeteorGeneralXF.Public
                             var arrControlExtra = new ObservableCollection<Layout<View>[]>() { new Layout<View>[] { loWhole } };
                             var varResult = await ModLibPublic.FntGeneralRetrieveData(
                                                     pgThis, pgThis.CancelToken, "", 0,
-                                                    varParamsReturnInfoCommaExtra, varParamsFunctionInputEntryCommaExtra,
-                                                    varParamsReturnTableNameEntryExtra, varParamsReturnColumnEntryCommaExtra,
+                                                    varParamsFunctionInputEntryCommaExtra, varParamsReturnTableNameEntryExtra,
+                                                    varParamsReturnColumnsEntryCommaExtra, varParamsAdtnTableEntryCommaExtra,
                                                     varParamsFunctionNameEntryExtra, varClassPropertyClassNameEntryExtra,
                                                     varClassPropertyLoginUserIDEntryExtra, varClassPropertyLoginUserPasswordEntryExtra,
                                                     intClassPropertyDocStatusNowEntryExtra, varClassPropertySearchKeyEntryExtra,
@@ -267,27 +267,27 @@ namespace MeteorGeneralXF.Public
                 var intRetrieveBehaviour = 2;
                 // Two parallel requests read by index, 0 for the list and 1 for the details. Each
                 // collection must hold exactly two entries.
-                var varParamsReturnInfoCommaExtra = new ObservableCollection<string>() { "true", "true" };
-                var varParamsFunctionInputEntryCommaExtra = new ObservableCollection<string>() { "SearchProperty", "SearchProperty" };
-                var varParamsReturnTableNameEntryExtra = new ObservableCollection<string>() { null, null };
-                var varParamsReturnColumnEntryCommaExtra = new ObservableCollection<string>() { null, null };
+                var varParamsFunctionInputEntryCommaExtra = new ObservableCollection<string>() { "true", "true" };
+                var varParamsReturnTableNameEntryExtra = new ObservableCollection<string>() { "SearchProperty", "SearchProperty" };
+                var varParamsReturnColumnsEntryCommaExtra = new ObservableCollection<string>() { null, null };
+                var varParamsAdtnTableEntryCommaExtra = new ObservableCollection<string>() { null, null };
                 var varParamsFunctionNameEntryExtra = new ObservableCollection<string>() { "SubSearchSelect", "Details.SubSearchSelect" };
                 var varClassPropertyClassNameEntryExtra = new ObservableCollection<string>() { "MeteorGeneral.clsTheme", "MeteorGeneral.clsTheme" };
-                var varClassPropertySearchKeyEntryExtra = new ObservableCollection<string>() { null, null };
-                var varClassPropertyAdtnFilterKeyEntryExtra = new ObservableCollection<string>() { null, null };
-                var intClassPropertyCurrentPageNo = new ObservableCollection<int>() { 0, 0 };
-                var varClassPropertySearchKeyForMatchTypeEntryExtra = new ObservableCollection<string>() { "%", "%" };
-                var intClassPropertyMustMatch1KeyEntryExtra = new ObservableCollection<int>() { 0, 0 };
-                var intClassPropertyMustMatch2KeyEntryExtra = new ObservableCollection<int>() { 0, 0 };
+                var varClassPropertyLoginUserIDEntryExtra = new ObservableCollection<string>() { null, null };
+                var varClassPropertyLoginUserPasswordEntryExtra = new ObservableCollection<string>() { null, null };
+                var intClassPropertyDocStatusNowEntryExtra = new ObservableCollection<int>() { 0, 0 };
+                var varClassPropertySearchKeyEntryExtra = new ObservableCollection<string>() { "%", "%" };
+                var intClassPropertyCurrentPageNoExtra = new ObservableCollection<int>() { 0, 0 };
+                var intClassPropertyCountPerPageExtra = new ObservableCollection<int>() { 0, 0 };
                 var arrControlEntryExtra = new ObservableCollection<Layout<View>[]>() { null, null };
-                var varControlNmEntryExtra = new ObservableCollection<string>() { "intThemeID", "intThemeID" };
+                var varPrimaryKeysExtra = new ObservableCollection<string>() { "intThemeID", "intThemeID" };
                 var varRetrieveDB = await ModLibPublic.FntGeneralRetrieveData(null, ctsToken,
                     varURL, (ModLibVariable.EnmRetrieveDataBehaviour)intRetrieveBehaviour,
-                    varParamsReturnInfoCommaExtra, varParamsFunctionInputEntryCommaExtra, varParamsReturnTableNameEntryExtra, varParamsReturnColumnEntryCommaExtra,
+                    varParamsFunctionInputEntryCommaExtra, varParamsReturnTableNameEntryExtra, varParamsReturnColumnsEntryCommaExtra, varParamsAdtnTableEntryCommaExtra,
                     varParamsFunctionNameEntryExtra, varClassPropertyClassNameEntryExtra,
-                    varClassPropertySearchKeyEntryExtra, varClassPropertyAdtnFilterKeyEntryExtra, intClassPropertyCurrentPageNo,
-                    varClassPropertySearchKeyForMatchTypeEntryExtra, intClassPropertyMustMatch1KeyEntryExtra, intClassPropertyMustMatch2KeyEntryExtra,
-                    arrControlEntryExtra, null, null, varControlNmEntryExtra);
+                    varClassPropertyLoginUserIDEntryExtra, varClassPropertyLoginUserPasswordEntryExtra, intClassPropertyDocStatusNowEntryExtra,
+                    varClassPropertySearchKeyEntryExtra, intClassPropertyCurrentPageNoExtra, intClassPropertyCountPerPageExtra,
+                    arrControlEntryExtra, null, null, varPrimaryKeysExtra);
                 JArray varListItems = varRetrieveDB[0], varListItems2 = varRetrieveDB[1];
                 if (varListItems.Count <= 0 || varListItems2.Count <= 0)
                     throw new Exception("No theme found!");
@@ -1050,10 +1050,10 @@ namespace MeteorGeneralXF.Public
                     // reference-control keys and values for this user, and 2 and 3 are the theme
                     // list and theme details. The lengths of all these collections must stay
                     // equal.
-                    var varParamsReturnInfoCommaExtra = new ObservableCollection<string>() { "true", "true", "true", "true" };
-                    var varParamsFunctionInputEntryCommaExtra = new ObservableCollection<string>() { "SearchProperty", "SearchProperty", "SearchProperty", "SearchProperty" };
-                    var varParamsReturnTableNameEntryExtra = new ObservableCollection<string>() { null, "varKeys,varValue", null, null };
-                    var varParamsReturnColumnEntryCommaExtra = new ObservableCollection<string>() { null, null, null, null };
+                    var varParamsFunctionInputEntryCommaExtra = new ObservableCollection<string>() { "true", "true", "true", "true" };
+                    var varParamsReturnTableNameEntryExtra = new ObservableCollection<string>() { "SearchProperty", "SearchProperty", "SearchProperty", "SearchProperty" };
+                    var varParamsReturnColumnsEntryCommaExtra = new ObservableCollection<string>() { null, "varKeys,varValue", null, null };
+                    var varParamsAdtnTableEntryCommaExtra = new ObservableCollection<string>() { null, null, null, null };
                     var varParamsFunctionNameEntryExtra = new ObservableCollection<string>() { "SubSearchSelect", "SubSearchSelect", "SubSearchSelect", "Details.SubSearchSelect" };
                     var varClassPropertyClassNameEntryExtra = new ObservableCollection<string>() { "MeteorLibrary.clsLanguage", "MeteorGeneral.clsMasCtrl", "MeteorGeneral.clsTheme", "MeteorGeneral.clsTheme" };
                     var varClassPropertyLoginUserIDEntryExtra = new ObservableCollection<string>() { null, charUserID, null, null };
@@ -1063,13 +1063,13 @@ namespace MeteorGeneralXF.Public
                     var intClassPropertyCurrentPageNoExtra = new ObservableCollection<int>() { 0, 0, 0, 0 };
                     var intClassPropertyCountPerPageExtra = new ObservableCollection<int>() { 0, 0, 0, 0 };
                     var arrControlExtra = new ObservableCollection<Layout<View>[]>() { null, null, null, null };
-                    var varControlNmExtra = new ObservableCollection<string>() { null, null, "intThemeID", "intThemeID" };
+                    var varPrimaryKeysExtra = new ObservableCollection<string>() { null, null, "intThemeID", "intThemeID" };
                     var varResult = await ModLibPublic.FntGeneralRetrieveData(cpg, cpg.CancelToken, "",
-                        (ModLibVariable.EnmRetrieveDataBehaviour)intRetrieveBehaviour, varParamsReturnInfoCommaExtra,
-                        varParamsFunctionInputEntryCommaExtra, varParamsReturnTableNameEntryExtra, varParamsReturnColumnEntryCommaExtra,
+                        (ModLibVariable.EnmRetrieveDataBehaviour)intRetrieveBehaviour, varParamsFunctionInputEntryCommaExtra,
+                        varParamsReturnTableNameEntryExtra, varParamsReturnColumnsEntryCommaExtra, varParamsAdtnTableEntryCommaExtra,
                         varParamsFunctionNameEntryExtra, varClassPropertyClassNameEntryExtra, varClassPropertyLoginUserIDEntryExtra, varClassPropertyLoginUserPasswordEntryExtra,
                         intClassPropertyDocStatusNowEntryExtra, varClassPropertySearchKeyEntryExtra,
-                        intClassPropertyCurrentPageNoExtra, intClassPropertyCountPerPageExtra, arrControlExtra, null, null, varControlNmExtra);
+                        intClassPropertyCurrentPageNoExtra, intClassPropertyCountPerPageExtra, arrControlExtra, null, null, varPrimaryKeysExtra);
                     ModLibVariable.Language = varResult[0];
                     ModLibVariable.RefControl = varResult[1];
                     // All rows are deleted before the create, so the table keeps at most one row
