@@ -172,7 +172,7 @@ namespace MeteorGeneralXF.Public
                             var intClassPropertyCountPerPageExtra = new ObservableCollection<int>() { 0 };
                             var arrControlExtra = new ObservableCollection<Layout<View>[]>() { new Layout<View>[] { loWhole } };
                             var varResult = await ModLibPublic.FntGeneralRetrieveData(
-                                                    pgThis, pgThis.CancelToken, "", 0,
+                                                    pgThis, pgThis.CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.Online,
                                                     varParamsFunctionInputEntryCommaExtra, varParamsReturnTableNameEntryExtra,
                                                     varParamsReturnColumnsEntryCommaExtra, varParamsAdtnTableEntryCommaExtra,
                                                     varParamsFunctionNameEntryExtra, varClassPropertyClassNameEntryExtra,
@@ -254,7 +254,7 @@ namespace MeteorGeneralXF.Public
         #region Theme
 
         /// <summary>
-        /// Requests the theme list and theme details with behaviour 2 and no page. The results are
+        /// Requests the theme list and theme details with OnlineStoreOffLine behaviour and no page. The results are
         /// used only for the emptiness check, and every exception, including "No theme found!", is
         /// swallowed.
         /// </summary>
@@ -264,7 +264,6 @@ namespace MeteorGeneralXF.Public
             {
                 clsCustomizeCTS ctsToken = new clsCustomizeCTS();
 				string varURL = ModLibVariable.ServiceUrl;
-                var intRetrieveBehaviour = 2;
                 // Two parallel requests read by index, 0 for the list and 1 for the details. Each
                 // collection must hold exactly two entries.
                 var varParamsFunctionInputEntryCommaExtra = new ObservableCollection<string>() { "true", "true" };
@@ -282,7 +281,7 @@ namespace MeteorGeneralXF.Public
                 var arrControlEntryExtra = new ObservableCollection<Layout<View>[]>() { null, null };
                 var varPrimaryKeysExtra = new ObservableCollection<string>() { "intThemeID", "intThemeID" };
                 var varRetrieveDB = await ModLibPublic.FntGeneralRetrieveData(null, ctsToken,
-                    varURL, (ModLibVariable.EnmRetrieveDataBehaviour)intRetrieveBehaviour,
+                    varURL, ModLibVariable.EnmRetrieveDataBehaviour.OnlineStoreOffLine,
                     varParamsFunctionInputEntryCommaExtra, varParamsReturnTableNameEntryExtra, varParamsReturnColumnsEntryCommaExtra, varParamsAdtnTableEntryCommaExtra,
                     varParamsFunctionNameEntryExtra, varClassPropertyClassNameEntryExtra,
                     varClassPropertyLoginUserIDEntryExtra, varClassPropertyLoginUserPasswordEntryExtra, intClassPropertyDocStatusNowEntryExtra,
@@ -1045,7 +1044,6 @@ namespace MeteorGeneralXF.Public
                 else
                 {
                     //----------------------------------------------
-                    int intRetrieveBehaviour = 2;
                     // Four parallel requests, read by index: 0 is language, 1 is the
                     // reference-control keys and values for this user, and 2 and 3 are the theme
                     // list and theme details. The lengths of all these collections must stay
@@ -1065,7 +1063,7 @@ namespace MeteorGeneralXF.Public
                     var arrControlExtra = new ObservableCollection<Layout<View>[]>() { null, null, null, null };
                     var varPrimaryKeysExtra = new ObservableCollection<string>() { null, null, "intThemeID", "intThemeID" };
                     var varResult = await ModLibPublic.FntGeneralRetrieveData(cpg, cpg.CancelToken, "",
-                        (ModLibVariable.EnmRetrieveDataBehaviour)intRetrieveBehaviour, varParamsFunctionInputEntryCommaExtra,
+                        ModLibVariable.EnmRetrieveDataBehaviour.OnlineStoreOffLine, varParamsFunctionInputEntryCommaExtra,
                         varParamsReturnTableNameEntryExtra, varParamsReturnColumnsEntryCommaExtra, varParamsAdtnTableEntryCommaExtra,
                         varParamsFunctionNameEntryExtra, varClassPropertyClassNameEntryExtra, varClassPropertyLoginUserIDEntryExtra, varClassPropertyLoginUserPasswordEntryExtra,
                         intClassPropertyDocStatusNowEntryExtra, varClassPropertySearchKeyEntryExtra,
@@ -1172,7 +1170,7 @@ namespace MeteorGeneralXF.Public
                     ModLibPublic.AddRange(arrControlEntryExtra, arrControlExtra);
                     ModLibPublic.AddRange(listingControlEntryExtra, listingControlExtra);
                 }
-                varData = await ModLibPublic.FntGeneralRetrieveData(cpg, cpg.CancelToken, "", 0, 
+                varData = await ModLibPublic.FntGeneralRetrieveData(cpg, cpg.CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.Online, 
                     varParamsFunctionInputEntryCommaExtra1,	varParamsReturnTableNameEntryExtra1, varParamsReturnColumnsEntryCommaExtra1, varParamsAdtnTableEntryCommaExtra1,
                     varParamsFunctionNameEntryExtra1, varClassPropertyClassNameEntryExtra1, varClassPropertyLoginUserIDEntryExtra1, varClassPropertyLoginUserPasswordEntryExtra1, 
                     intClassPropertyDocStatusNowEntryExtra1, varClassPropertySearchKeyEntryExtra1, 
