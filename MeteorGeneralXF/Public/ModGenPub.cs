@@ -941,8 +941,7 @@ namespace MeteorGeneralXF.Public
         {
             // Loads and parses the page with AngleSharp's default loader. Network failures surface
             // from the awaited call.
-            var output = await BrowsingContext.New(Configuration.Default.WithDefaultLoader()).OpenAsync(varURL);
-            return output;
+            return await BrowsingContext.New(Configuration.Default.WithDefaultLoader()).OpenAsync(varURL);
         }
 
         public static AngleSharp.Dom.IHtmlCollection<AngleSharp.Dom.IElement> FntSelectTagsOnWebPage(
