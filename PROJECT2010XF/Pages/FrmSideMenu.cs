@@ -280,14 +280,14 @@ namespace PROJECT2010XF.Pages
 
         public SideMenuItem FntFindMenu(string varMenuNm)
         {
-            foreach (SideMenuGroup jb in Menu.ItemsSource as List<SideMenuGroup>)
+            foreach (SideMenuGroup grp in Menu.ItemsSource as List<SideMenuGroup>)
             {
-                foreach (SideMenuItem tsk in jb)
+                foreach (SideMenuItem mi in grp)
                 {
                     // Titles are compared case-insensitively, so "about" finds "About". A null
                     // title on either side throws.
-                    if (tsk.Title.ToLower() == varMenuNm.ToLower())
-                        return tsk;
+                    if (mi.Title.ToLower() == varMenuNm.ToLower())
+                        return mi;
                 }
             }
             return null;
