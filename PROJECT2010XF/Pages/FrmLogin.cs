@@ -783,18 +783,18 @@ namespace PROJECT2010XF.Pages
                     var frmRootPage = frmRootLoad;
                     if (frmRootPage != null)
                     {
-                        var master = frmRootPage.Detail;
-                        if (master is NavigationPage)
+                        var detail = frmRootPage.Detail;
+                        if (detail is NavigationPage)
                         {
-                            var child = (master as NavigationPage).CurrentPage;
+                            var child = (detail as NavigationPage).CurrentPage;
                             if (child is InterPage)
                             {
                                 SubResetTheme(child as InterPage);
                             }
                         }
-                        if (master is InterPage)
+                        if (detail is InterPage)
                         {
-                            SubResetTheme(master as InterPage);
+                            SubResetTheme(detail as InterPage);
                         }
                     }
                 }
