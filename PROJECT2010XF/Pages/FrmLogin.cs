@@ -410,11 +410,11 @@ namespace PROJECT2010XF.Pages
                 {
                     EnmWebMethodName.SearchProperty.ToString()
                 };
-                var varClassPropertyReturnClassNameMainEntry = new ObservableCollection<string>
+                var varParamsReturnColumnsEntryComma = new ObservableCollection<string>
                 {
                     "varKeys,varValue"
                 };
-                var varImageFieldNameEntry = new ObservableCollection<string>
+                var varParamsAdtnTableEntryComma = new ObservableCollection<string>
                 {
                     null
                 };
@@ -461,8 +461,8 @@ namespace PROJECT2010XF.Pages
                     enmRetrieveDataBehaviour,
                     varWhetherListingTypeIsSentAsMain,
                     varTableNameMainEntry,
-                    varClassPropertyReturnClassNameMainEntry,
-                    varImageFieldNameEntry,
+                    varParamsReturnColumnsEntryComma,
+                    varParamsAdtnTableEntryComma,
                     varFunctionNameEntry,
                     varClassNameEntry,
                     varClassPropertyLoginUserIDEntry,
