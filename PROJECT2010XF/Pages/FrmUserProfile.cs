@@ -161,7 +161,7 @@ namespace PROJECT2010XF.Pages
                 varDBNm: "",
                 varValue: "Edit",
                 varBaseID: "btnEdit");
-            ((CustomizeXButton)btnEdit).VerticalOptions = LayoutOptions.End;
+            btnEdit.VerticalOptions = LayoutOptions.End;
             btnEdit.TabSkip = true;
             btnEdit.Theme = Public.ModLibVariable.EnmThemeOption.SuccessButton;
             // Edit is disabled when the signed-in user ID equals this literal, so that account
