@@ -522,22 +522,22 @@ namespace PROJECT2010XF.Pages
             try
             {
                 string strUserID = "", strOrigEmail = "";
-                string strCustomOption = "";
+                string strOverrideServiceUrl = "";
                 Public.ModLibVariable.EnmRetrieveDataBehaviour enmRetrieveDataBehaviour = Public.ModLibVariable.EnmRetrieveDataBehaviour.Online;
-                // The search key is the signed-in user's intUserID, so the update targets the
+                // The function input is the signed-in user's intUserID, so the update targets the
                 // current user's row.
-                ObservableCollection<string> jSearchPropertyKey = new ObservableCollection<string>() { ModLibVariable.UserInfo[0]["intUserID"].ToString() };
+                ObservableCollection<string> jFunctionInput = new ObservableCollection<string>() { ModLibVariable.UserInfo[0]["intUserID"].ToString() };
                 ObservableCollection<string> jRetrieveDataPostControlName = new ObservableCollection<string>() { "InsertUpdate" };
-                ObservableCollection<string> jRetrieveDataBaseID = new ObservableCollection<string>() { null };
-                ObservableCollection<string> jRetrieveDataBaseContainerID = new ObservableCollection<string>() { null };
+                ObservableCollection<string> jReturnColumns = new ObservableCollection<string>() { null };
+                ObservableCollection<string> jAdtnTable = new ObservableCollection<string>() { null };
                 ObservableCollection<string> jSqlStatementName = new ObservableCollection<string>() { "SubForPersonalInfoUpdate" };
                 ObservableCollection<string> jObjectName = new ObservableCollection<string>() { "MeteorGeneral.clsMasUser" };
-                ObservableCollection<string> jSelectStatement = new ObservableCollection<string>() { null };
-                ObservableCollection<string> jWhereQuery = new ObservableCollection<string>() { null };
-                ObservableCollection<int> jWhereCondition = new ObservableCollection<int>() { 3 };
-                ObservableCollection<string> jWhereParam = new ObservableCollection<string>() { null };
-                ObservableCollection<int> jDataBehaviour = new ObservableCollection<int>() { 0 };
-                ObservableCollection<int> jMessageBehaviour = new ObservableCollection<int> { 0 };
+                ObservableCollection<string> jLoginUserID = new ObservableCollection<string>() { null };
+                ObservableCollection<string> jLoginUserPassword = new ObservableCollection<string>() { null };
+                ObservableCollection<int> jDocStatusNow = new ObservableCollection<int>() { 3 };
+                ObservableCollection<string> jSearchKey = new ObservableCollection<string>() { null };
+                ObservableCollection<int> jCurrentPageNo = new ObservableCollection<int>() { 0 };
+                ObservableCollection<int> jCountPerPage = new ObservableCollection<int> { 0 };
                 // The edit panel is passed as the control group, so the fields on it, bound by
                 // DatabaseFieldName, make up the posted data.
                 ObservableCollection<Layout<View>[]> jRetrieveDataGroupControl =
@@ -548,10 +548,10 @@ namespace PROJECT2010XF.Pages
                 // Every collection below holds exactly one entry, and the entries line up by index
                 // to describe a single InsertUpdate post. Adding a second post means adding one
                 // entry to every list in the same position.
-                var jRetrieveData = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, strCustomOption, enmRetrieveDataBehaviour, jSearchPropertyKey,
-                    jRetrieveDataPostControlName, jRetrieveDataBaseID, jRetrieveDataBaseContainerID,
-                    jSqlStatementName, jObjectName, jSelectStatement, jWhereQuery, jWhereCondition,
-                    jWhereParam, jDataBehaviour, jMessageBehaviour,
+                var jRetrieveData = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, strOverrideServiceUrl, enmRetrieveDataBehaviour, jFunctionInput,
+                    jRetrieveDataPostControlName, jReturnColumns, jAdtnTable,
+                    jSqlStatementName, jObjectName, jLoginUserID, jLoginUserPassword, jDocStatusNow,
+                    jSearchKey, jCurrentPageNo, jCountPerPage,
                     jRetrieveDataGroupControl, jInterListing, null);
 
                 // These values are read from UserInfo as it stood before the sign-in call below,
