@@ -420,16 +420,16 @@ namespace PROJECT2010XF.Pages
             {
                 // Because this method is async void, no caller sees an exception from these
                 // fetches; a failure is shown as a warning and the page stays open.
-                var jData1 = await Public.ModLibPublic.FntRetrieveComboBoxSource(Public.ModLibVariable.ServiceUrl, this, this.CancelToken, false,
+                var jStateData = await Public.ModLibPublic.FntRetrieveComboBoxSource(Public.ModLibVariable.ServiceUrl, this, this.CancelToken, false,
                     "Adm_StateTbl");
 
-                var jData = await Public.ModLibPublic.FntRetrieveComboBoxSource(Public.ModLibVariable.ServiceUrl, this, this.CancelToken, false,
+                var jCountryData = await Public.ModLibPublic.FntRetrieveComboBoxSource(Public.ModLibVariable.ServiceUrl, this, this.CancelToken, false,
                     "Adm_CountryTbl");
 
                 // The state list comes from the first fetch and the country list from the second. The
                 // fetches run one after the other.
-                cmbStateNm.ItemSourceJSon = jData1[0];
-                cmbCountryNm.ItemSourceJSon = jData[0];
+                cmbStateNm.ItemSourceJSon = jStateData[0];
+                cmbCountryNm.ItemSourceJSon = jCountryData[0];
                 // Filling happens only after both item sources are set, so the saved state and country
                 // IDs have entries to match. Filling before this would leave the combos without a
                 // selection.
