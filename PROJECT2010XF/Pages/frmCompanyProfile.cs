@@ -177,10 +177,10 @@ namespace PROJECT2010XF.Pages
                 cmbCountryNm.SelectedIndexChanged += CmbCountryNm_SelectedIndexChanged;
                 // Both lookup lists are loaded before SubRetrieveData, so when the record fills
                 // the combos their items are already present to resolve names.
-                var varStateTask = await ModLibPublic.FntRetrieveComboBoxSource(ModLibVariable.ServiceUrl, this, CancelToken, false, "Adm_StateTbl", "", "");
-                cmbStateNm.ItemSourceJSon = varStateTask[0];
-                var varCountryTask = await ModLibPublic.FntRetrieveComboBoxSource(ModLibVariable.ServiceUrl, this, CancelToken, false, "Adm_CountryTbl", "", "");
-                cmbCountryNm.ItemSourceJSon = varCountryTask[0];
+                var varStateData = await ModLibPublic.FntRetrieveComboBoxSource(ModLibVariable.ServiceUrl, this, CancelToken, false, "Adm_StateTbl", "", "");
+                cmbStateNm.ItemSourceJSon = varStateData[0];
+                var varCountryData = await ModLibPublic.FntRetrieveComboBoxSource(ModLibVariable.ServiceUrl, this, CancelToken, false, "Adm_CountryTbl", "", "");
+                cmbCountryNm.ItemSourceJSon = varCountryData[0];
                 // Not awaited; errors are caught inside SubRetrieveData itself.
                 SubRetrieveData();
             }
