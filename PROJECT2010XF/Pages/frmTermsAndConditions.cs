@@ -72,41 +72,41 @@ namespace PROJECT2010XF.Pages
 			try{
 				//Retrieve Object ID to Edit
 				{
-					string varClass = ModLibVariable.ServiceUrl;
-					ModLibVariable.EnmRetrieveDataBehaviour IntRetrieveDataBehaviour = ModLibVariable.EnmRetrieveDataBehaviour.Online;
+					string varServiceUrl = ModLibVariable.ServiceUrl;
+					ModLibVariable.EnmRetrieveDataBehaviour enmRetrieveDataBehaviour = ModLibVariable.EnmRetrieveDataBehaviour.Online;
 
 					ObservableCollection<string> varStandardPostStringArray = new ObservableCollection<string>(){"true"}; 
 					ObservableCollection<string> varTableNameArray = new ObservableCollection<string>(){"SearchProperty"}; 
 					ObservableCollection<string> varTableCoumnArray = new ObservableCollection<string>(){"varKeys,varValue"}; 
 
-					ObservableCollection<string> varRetrieveDataCondition = new ObservableCollection<string> (){null};
+					ObservableCollection<string> varAdtnTable = new ObservableCollection<string> (){null};
 					ObservableCollection<string> varFunction = new ObservableCollection<string>(){"SubSearchSelect"}; 
 					ObservableCollection<string> varClassArray = new ObservableCollection<string>(){"MeteorGeneral.clsMasCtrl"}; 
 					ObservableCollection<string> varUserID = new ObservableCollection<string>(){""}; 
 					ObservableCollection<string> varPassword = new ObservableCollection<string>(){""}; 
-					ObservableCollection<int> varOffSetNo = new ObservableCollection<int>(){0}; 
-					ObservableCollection<string> varWhereCondition = new ObservableCollection<string>(){"intTNCForMobileID"}; 
-					ObservableCollection<int> varPhoto = new ObservableCollection<int>(){0}; 
-					ObservableCollection<int> varDocument = new ObservableCollection<int>(){0}; 
+					ObservableCollection<int> varDocStatusNow = new ObservableCollection<int>(){0}; 
+					ObservableCollection<string> varSearchKey = new ObservableCollection<string>(){"intTNCForMobileID"}; 
+					ObservableCollection<int> varCurrentPageNo = new ObservableCollection<int>(){0}; 
+					ObservableCollection<int> varCountPerPage = new ObservableCollection<int>(){0}; 
 					ObservableCollection<Layout<View>[]> FunctionControlPanel = new ObservableCollection<Layout<View>[]> () {null};
 
 					ObservableCollection<JArray> FCOData = await ModLibPublic.FntGeneralRetrieveData (
 						null, 
 						CancelToken, 
-						varClass, 
-						IntRetrieveDataBehaviour, 
+						varServiceUrl, 
+						enmRetrieveDataBehaviour, 
 						varStandardPostStringArray, 
 						varTableNameArray, 
 						varTableCoumnArray, 
-						varRetrieveDataCondition,
+						varAdtnTable,
 						varFunction, 
 						varClassArray, 
 						varUserID, 
 						varPassword,
-						varOffSetNo,
-						varWhereCondition, 
-						varPhoto,
-						varDocument,
+						varDocStatusNow,
+						varSearchKey, 
+						varCurrentPageNo,
+						varCountPerPage,
 						FunctionControlPanel);
 
 					string varId = String.Empty;
@@ -147,7 +147,7 @@ namespace PROJECT2010XF.Pages
 						this, 
 						CancelToken, 
 						"", 
-						IntRetrieveDataBehaviour, 
+						enmRetrieveDataBehaviour, 
 						new ObservableCollection<string>(){"%,%,false"}, 
 						varTableNameArray, 
 						new ObservableCollection<string>(){null}, 
