@@ -146,10 +146,10 @@ namespace PROJECT2010XF.Pages
         {
             // Content is the tab control set in the constructor; SubSaveData needs it to find
             // "pnlMessage" and switch tabs.
-            var pnlContainer = this.Content as CustomizeXTabControl;
+            var tctMain = this.Content as CustomizeXTabControl;
             var pnlFill = PanelContainer.Children[0] as CustomizeXPanel;
 
-            await SubSaveData(pnlContainer, "", new Layout<View>[] { pnlFill });
+            await SubSaveData(tctMain, "", new Layout<View>[] { pnlFill });
         }
         /// <summary>
         /// Auto login
@@ -160,10 +160,10 @@ namespace PROJECT2010XF.Pages
             // Both text boxes are looked up through the tab control rather than the info panel, so
             // this relies on the tab control searching into its tab pages. The e-mail and password
             // typed during registration are reused as login details.
-            var pnlContainer = this.Content as InterContainerControl;
+            var tctMain = this.Content as InterContainerControl;
             
-            var txtEmail = pnlContainer.FntFindControlByID("txtEmail") as CustomizeXTextBox;
-            var txtPassword = pnlContainer.FntFindControlByID("txtPassword") as CustomizeXTextBox;
+            var txtEmail = tctMain.FntFindControlByID("txtEmail") as CustomizeXTextBox;
+            var txtPassword = tctMain.FntFindControlByID("txtPassword") as CustomizeXTextBox;
 
             // The login page is held in ModProjectVariable.frmLoginLoad; this relies on it being
             // set before this page was opened. The disabled button is not re-enabled because the
