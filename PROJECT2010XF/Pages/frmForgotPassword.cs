@@ -49,12 +49,12 @@ namespace PROJECT2010XF.Pages
 
             CustomizeXButton btnRetrieve = new CustomizeXButton { Text = "Retrieve Password", BaseID = "btnRetrieve", TabSkip = true, Theme = ModLibVariable.EnmThemeOption.SuccessButton, VerticalOptions = LayoutOptions.End };
 
-            const string varBaseID = "SearchProperty";
+            const string varJsonPostDataTableName = "SearchProperty";
             CustomizeXPanel pnlEmail = ModProjectPublic.FntGenerateGroupPanel("Email Address:", new List<View>
             {
                 ModProjectPublic.FntGenerateStandardTextBox(FontAwesome.FAEnvelope, "Please enter your email address", "charEmail", "txtEmail"),
                 btnRetrieve
-            }, "pnlEmail", varBaseID);
+            }, "pnlEmail", varJsonPostDataTableName);
 
 
             btnRetrieve.Clicked += (sender, e) => { BtnRetrieve_Clicked(sender, e, pnlEmail); };
@@ -153,7 +153,7 @@ namespace PROJECT2010XF.Pages
         {
             #region Panel
 
-            const string varBaseID = "InsertUpdate";
+            const string varJsonPostDataTableName = "InsertUpdate";
             CustomizeXButton btnConfirm = new CustomizeXButton { Text = "Confirm", BaseID = "btnConfirm", TabSkip = true, Theme = ModLibVariable.EnmThemeOption.SuccessButton };
 
             CustomizeXPanel pnlPassword = ModProjectPublic.FntGenerateGroupPanel("Enter your new password:", new List<View>
@@ -161,7 +161,7 @@ namespace PROJECT2010XF.Pages
                 ModProjectPublic.FntGenerateStandardTextBox(FontAwesome.FAKey, "New password", "charPassword", "txtPassword"),
                 ModProjectPublic.FntGenerateStandardTextBox(FontAwesome.FAKey, "Confirm password", "charPasswordCfm", "txtNewPassword"),
                 btnConfirm
-            }, "pnlPassword", varBaseID);
+            }, "pnlPassword", varJsonPostDataTableName);
 
             (pnlPassword.FntFindControlByID("txtPassword") as CustomizeXTextBox).IsPassword = true;
             (pnlPassword.FntFindControlByID("txtNewPassword") as CustomizeXTextBox).IsPassword = true;
