@@ -23,9 +23,9 @@ namespace PROJECT2010XF.Pages
     {
         /// <summary>
         /// Holds the row returned by the email lookup. Verify and Confirm both read
-        /// jData1[0][0]["intUserID"], so they rely on a successful Retrieve having filled it first.
+        /// jUserData[0][0]["intUserID"], so they rely on a successful Retrieve having filled it first.
         /// </summary>
-        ObservableCollection<JArray> jData1 = new ObservableCollection<JArray>();
+        ObservableCollection<JArray> jUserData = new ObservableCollection<JArray>();
         CustomizeXPanel pnlForgotPassword = new CustomizeXPanel();
 
         /// <summary>
@@ -240,8 +240,8 @@ namespace PROJECT2010XF.Pages
                 btnRetry.IsEnabled = false;
                 btnRetrieve.IsEnabled = false;
                 #region Retrieve
-                // Stores the result in jData1, which later steps read for the user ID.
-                jData1 = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.Online,
+                // Stores the result in jUserData, which later steps read for the user ID.
+                jUserData = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.Online,
                 varParamsFunctionInputEntryComma: new ObservableCollection<string> { varEmail },
                 varParamsReturnTableNameEntry: new ObservableCollection<string> { "InsertUpdate" },
                 varParamsReturnColumnsEntryComma: new ObservableCollection<string> { "intUserID", "charEmail" },
@@ -306,7 +306,7 @@ namespace PROJECT2010XF.Pages
                 btnVerify.IsEnabled = false;
                 #region Retrieve
                 await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.Online,
-                varParamsFunctionInputEntryComma: new ObservableCollection<string> { jData1[0][0]["intUserID"] + "," + varResetPasswordTokenKeyIn },
+                varParamsFunctionInputEntryComma: new ObservableCollection<string> { jUserData[0][0]["intUserID"] + "," + varResetPasswordTokenKeyIn },
                 varParamsReturnTableNameEntry: new ObservableCollection<string> { "InsertUpdate" },
                 varParamsReturnColumnsEntryComma: new ObservableCollection<string> { null },
                 varParamsAdtnTableEntryComma: new ObservableCollection<string> { null },
@@ -348,7 +348,7 @@ namespace PROJECT2010XF.Pages
         }
 
         /// <summary>
-        /// Returns to the email step. Values already typed in the code boxes and jData1 are kept.
+        /// Returns to the email step. Values already typed in the code boxes and jUserData are kept.
         /// </summary>
         void BtnBack_Clicked(object sender, EventArgs e, CustomizeXPanel pnl)
         {
@@ -432,7 +432,7 @@ namespace PROJECT2010XF.Pages
                 // below.
                 pnl.Children.AddRange(new List<View>
                 {
-                    new CustomizeXLabel {  DatabaseFieldName = "intUserIDChangePassword", FillControlValue =  jData1[0][0]["intUserID"].ToString(), IsVisible = false },
+                    new CustomizeXLabel {  DatabaseFieldName = "intUserIDChangePassword", FillControlValue =  jUserData[0][0]["intUserID"].ToString(), IsVisible = false },
                     new CustomizeXLabel {  DatabaseFieldName = "varResetPasswordToken", FillControlValue =  varResetPasswordTokenKeyIn, IsVisible = false },
                 });
                 #endregion
