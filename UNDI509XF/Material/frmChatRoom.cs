@@ -66,7 +66,7 @@ namespace UNDI509XF.Material
                 {
                     // Skips the load when another page is already on top of the navigation stack
                     // by the time this fires.
-                    if ((((MasterDetailPage)ModProjectVariable.frmRootLoad).Detail as NavigationPage).CurrentPage is frmChatRoom)
+                    if ((ModProjectVariable.frmRootLoad.Detail as NavigationPage).CurrentPage is frmChatRoom)
                     {
                         await SubGenerateRepeaterData();
                     }

@@ -63,7 +63,7 @@ namespace UNDI509XF.Pages
         private async Task SubAutoCreateUser()
         {
             ObservableCollection<JArray> tmpResult = await ModLibPublic.FntGeneralRetrieveData(
-                             (InterProgressControl)this, CancelToken
+                             this, CancelToken
                          , ""
                          , default(ModLibVariable.EnmRetrieveDataBehaviour)
                          , new ObservableCollection<string>{ "" }
@@ -87,7 +87,7 @@ namespace UNDI509XF.Pages
         private async Task<bool> FntIsUserExists()
         {
             ObservableCollection<JArray> tmpResult = await ModLibPublic.FntGeneralRetrieveData(
-                (InterProgressControl)this, CancelToken
+                this, CancelToken
                 , ""
                 , default(ModLibVariable.EnmRetrieveDataBehaviour)
                 , new ObservableCollection<string>{ null }

@@ -40,17 +40,17 @@ namespace UNDI509XF.Public
                 // empty cache always falls through to the server fetch.
                 if (result.Count > 0 && !blnForceRetrieve)
                 {
-                    ModUndiVariable.CountryList = (JArray)JArray.Parse(result[0].varJsonData);                    
+                    ModUndiVariable.CountryList = JArray.Parse(result[0].varJsonData);                    
                 }
                 else
                 {
                     ObservableCollection<JArray> retrieveValue = await ModLibPublic.FntRetrieveComboBoxSource("", pg, pg.CancelToken, false, "Adm_CountryTbl");
-                    ModUndiVariable.CountryList = (JArray)retrieveValue[0];
+                    ModUndiVariable.CountryList = retrieveValue[0];
 
                     // The old row is deleted before the insert so the cache holds exactly one
                     // CountryList row, which is what result[0] above relies on.
                     ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.DELETE, "CountryList");
-                    ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.INSERT, "CountryList", ((JArray)retrieveValue[0]).ToString());
+                    ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.INSERT, "CountryList", retrieveValue[0].ToString());
                 }
 
                 // Runs on both the cached and fetched paths, so the ask-record flag is refreshed
@@ -81,7 +81,7 @@ namespace UNDI509XF.Public
                     , new ObservableCollection<int>() { 0 }
                     , new ObservableCollection<int>() { 0 });
 
-                if (((JArray)retrieveValue[0]).Count > 0)
+                if (retrieveValue[0].Count > 0)
                 {
                     return true;
                 }
