@@ -55,9 +55,7 @@ namespace UNDI509XF.Public
 
                 // Runs on both the cached and fetched paths, so the ask-record flag is refreshed
                 // from the server even when the country list comes from SQLite.
-                bool blnResult = await FntIsAskRecordExists(pg);             
-
-                ModUndiVariable.IsAskRecordExists = blnResult;
+                ModUndiVariable.IsAskRecordExists = await FntIsAskRecordExists(pg);
             }
             catch (Exception)
             {
