@@ -33,7 +33,7 @@ namespace UNDI509XF.Material
         /// Carries the search filter (the match number) posted with each message query.
         /// </summary>
         CustomizeXInterListing listSearch = new CustomizeXInterListing();
-        UserControl.Undi.CustomizeChatControl ctrlNews;
+        UserControl.Undi.CustomizeChatControl ctrlChat;
         public CustomizeXTextBox txtMessage = new CustomizeXTextBox(null,true)
         {
             DatabaseFieldName = "varMessage",
@@ -45,19 +45,19 @@ namespace UNDI509XF.Material
             Title = "Chat Room";
             MatchNo = intMatchNo;
 
-            ctrlNews = new CustomizeChatControl(this);
+            ctrlChat = new CustomizeChatControl(this);
             // Ten messages per page here, overriding the control's default of 30.
-            ctrlNews.Repeater.PagePerCount = 10;
+            ctrlChat.Repeater.PagePerCount = 10;
 
             // Fired when more rows are wanted; passes false so the next page is merged onto the
             // rows already shown instead of replacing them.
-            ctrlNews.Repeater.AppendResult += async () =>
+            ctrlChat.Repeater.AppendResult += async () =>
             {
                 await SubGenerateRepeaterData(false);
             };
-            Shown += FrmSelectedStockNews_Shown;
+            Shown += FrmChatRoom_Shown;
         }
-        private async void FrmSelectedStockNews_Shown(object sender, ShownEventArgs e)
+        private async void FrmChatRoom_Shown(object sender, ShownEventArgs e)
         {
             try
             {
@@ -95,7 +95,7 @@ namespace UNDI509XF.Material
                     {
                         pnlMessageEntryPanel,
                         FntGenerateOperationButton(),
-                        ctrlNews.Repeater.MainLayout,
+                        ctrlChat.Repeater.MainLayout,
                     },
                 };
             }
@@ -303,12 +303,12 @@ namespace UNDI509XF.Material
                 {
                     // Clearing the source first lets CurrentPage passed below start from the
                     // beginning instead of continuing from the last page.
-                    ctrlNews.Repeater.ItemSourceJSon = null;
+                    ctrlChat.Repeater.ItemSourceJSon = null;
                 }
                 // New token each load so an older in-flight request can be cancelled rather than
                 // overwrite this one.
                 SubReCreateCancelToken();
-                ObservableCollection<JArray> jsonOfferPage = await ModLibPublic.FntGeneralRetrieveData
+                ObservableCollection<JArray> jsonMessagePage = await ModLibPublic.FntGeneralRetrieveData
                 (
                     this,
                     CancelToken,
@@ -324,8 +324,8 @@ namespace UNDI509XF.Material
                     new ObservableCollection<string> { ModLibVariable.charPassword, },
                     new ObservableCollection<int> { 0, },
                     new ObservableCollection<string> { null, },
-                    new ObservableCollection<int> { ctrlNews.Repeater.CurrentPage },
-                    new ObservableCollection<int> { ctrlNews.Repeater.PagePerCount },
+                    new ObservableCollection<int> { ctrlChat.Repeater.CurrentPage },
+                    new ObservableCollection<int> { ctrlChat.Repeater.PagePerCount },
                     new ObservableCollection<Layout<View>[]>
                     {
                         new Layout<View>[1],
@@ -337,7 +337,7 @@ namespace UNDI509XF.Material
                 );
                 // Merges the first (only) result set; errors here and above are reported instead
                 // of thrown, so the caller awaits without a try.
-                ctrlNews.Repeater.SubMergeData(jsonOfferPage[0], false);
+                ctrlChat.Repeater.SubMergeData(jsonMessagePage[0], false);
             }
             catch (Exception ex)
             {

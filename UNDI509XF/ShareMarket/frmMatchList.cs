@@ -58,14 +58,14 @@ namespace UNDI509XF.ShareMarket
             chkWaitForAccept = new CustomizeXCheckBox() { DatabaseFieldName = "blnWaitForAccept" };
             chkReject = new CustomizeXCheckBox() { DatabaseFieldName = "blnReject" };
             Content = FntGenerateMainPanel();
-            Shown += FrmShareSearch_Shown;
+            Shown += FrmMatchList_Shown;
         }
 
         #endregion
 
         #region "Sub Form Event"
 
-        private void FrmShareSearch_Shown(object sender, ShownEventArgs e)
+        private void FrmMatchList_Shown(object sender, ShownEventArgs e)
         {
             FocusContolWhenShown = false;
         }
